@@ -1,0 +1,9 @@
+namespace API_Dynamic
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    class RadioManager
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows;
+
+using DorsaTo.ViewModels.Windows;
+using DorsaTo.Views.Windows;
+
+namespace DorsaTo
+{
+    public partial class App : Application
+    {
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.IO;
+using CyviviaAppShared;
+using CyviviaAppShared.Logging;
+
+namespace DorsaTo.Logger
+{
+    public class FileLogger : FileLoggerBase
+    {
+        /// <summary>
+        /// The log file sits next to the executable, so the application directory must be writable
+        /// for file logging to work.
+        /// </summary>
+        protected override string _filePath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DorsaToLog.log");
+
+        public FileLogger(ITaskService taskService) : base(taskService)
+        {
+        }
+    }
+}

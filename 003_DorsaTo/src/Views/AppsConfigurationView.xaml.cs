@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+using DorsaTo.DependencyInjection;
+using DorsaTo.ViewModels;
+
+namespace DorsaTo.Views
+{
+    public partial class AppsConfigurationView : UserControl
+    {
+        public AppsConfigurationView()
+        {
+            InitializeComponent();
+
+            // The view model is resolved from the shared resolver, not created here.
+            DataContext = DependencyResolver.GetInstance().Get<IAppsConfigurationViewModel>();
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+using DorsaTo.DependencyInjection;
+using DorsaTo.ViewModels;
+
+namespace DorsaTo.Views
+{
+    public partial class WindowsServicesView : UserControl
+    {
+        public WindowsServicesView()
+        {
+            InitializeComponent();
+
+            // DataContext comes from the shared resolver, not from XAML.
+            DataContext = DependencyResolver.GetInstance().Get<IWindowsServicesViewModel>();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace MvaAppShared.Logging
+{
+    public interface ILoggerService
+    {
+        /// <summary>
+        /// Convenience overload that builds a LogMessage from text and severity.
+        /// </summary>
+        void Log(string message, MessageSeverity severity);
+
+        void Log(LogMessage message);
+    }
+}

@@ -1,0 +1,12 @@
+namespace Interfaces.Logging
+{
+    /// <summary>
+    /// Levels are ordered by severity from low to high.
+    /// </summary>
+    public enum LogLevel
+    {
+        INFO,
+        WARNING,
+        ERROR
+    }
+}
