@@ -22,7 +22,7 @@ namespace ViewModels.SetupSteps
             _router = router;
             _systemRestartApi = systemRestartApi;
             CloseReason.CloseInformationKey = _closeWarningResourceKey;
-            CloseReason.CloseRetCode = WindowsError.ERROR_SUCCESS_REBOOT_REQUIRED;
+            CloseReason.CloseRetCode = WindowsError.SUCCESS_REBOOT_REQUIRED;
             CloseReason.ShouldPromptOpened = true;
             RestartCommand = new RelayCommand(Restart);
         }
@@ -45,7 +45,7 @@ namespace ViewModels.SetupSteps
             // The close settings are updated before Close, so that the exit skips the prompt and
             // reports the restart code.
             CloseReason.ShouldPromptOpened = false;
-            CloseReason.CloseRetCode = WindowsError.ERROR_SUCCESS_RESTART_REQUIRED;
+            CloseReason.CloseRetCode = WindowsError.SUCCESS_RESTART_REQUIRED;
             _router.Close();
         }
     }

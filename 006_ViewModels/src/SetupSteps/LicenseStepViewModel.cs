@@ -84,7 +84,7 @@ namespace ViewModels.SetupSteps
             // steps read it.
             if (_platformConfiguration.IsVmdSupported)
             {
-                _setupConfig.ConfiguredMode = SetupMode.InstallVmd;
+                _setupConfig.ConfiguredMode = SetupMode.VmdComponents;
                 _router.MoveToStep(_router.DriverSetupWarningNoteViewModel);
             }
         }

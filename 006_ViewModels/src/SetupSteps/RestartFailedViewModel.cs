@@ -20,7 +20,7 @@ namespace ViewModels.SetupSteps
             router.ThrowOnNull(nameof(router));
             QuitCommand = new RelayCommand(router.Close);
             CloseReason.ShouldPromptOpened = false;
-            CloseReason.CloseRetCode = WindowsError.ERROR_SUCCESS_REBOOT_REQUIRED;
+            CloseReason.CloseRetCode = WindowsError.SUCCESS_REBOOT_REQUIRED;
         }
 
         public string DataTemplate => _dataTemplate;

@@ -27,7 +27,7 @@ namespace ViewModels.SetupSteps
             errorCodesHandler.ThrowOnNull(nameof(errorCodesHandler));
 
             _logger = logger;
-            CloseReason.CloseRetCode = WindowsError.ERROR_INSTALL_FAILURE;
+            CloseReason.CloseRetCode = WindowsError.INSTALL_FAILURE;
             CloseReason.ShouldPromptOpened = false;
             ErrorMessages = GetErrorMessages(errorCodesHandler, exception);
             // Quit calls the supplied action directly, not through a router.
@@ -40,7 +40,7 @@ namespace ViewModels.SetupSteps
             errorCodesHandler.ThrowOnNull(nameof(errorCodesHandler));
 
             _logger = logger;
-            CloseReason.CloseRetCode = WindowsError.ERROR_INSTALL_FAILURE;
+            CloseReason.CloseRetCode = WindowsError.INSTALL_FAILURE;
             CloseReason.ShouldPromptOpened = false;
             ErrorMessages = GetErrorMessages(errorCodesHandler, errorCodes);
             QuitCommand = new RelayCommand(cancelAction);

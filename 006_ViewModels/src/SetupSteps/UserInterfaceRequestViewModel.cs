@@ -5,7 +5,7 @@ using ViewModels.Base;
 
 namespace ViewModels.SetupSteps
 {
-    public class UserInterfaceRequestViewModel : StepViewModelBase
+    public class UserInterfaceRequestViewModel : StepViewModelBase, ISetupStepViewModel
     {
         private const string _dataTemplate = "UserInterfaceRequestDataTemplate";
         private readonly ISetupConfig _setupConfig;

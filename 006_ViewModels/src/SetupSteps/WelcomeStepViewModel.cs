@@ -6,7 +6,7 @@ using ViewModels.Base;
 
 namespace ViewModels.SetupSteps
 {
-    public class WelcomeStepViewModel : StepViewModelBase
+    public class WelcomeStepViewModel : StepViewModelBase, ISetupStepViewModel
     {
         private readonly ISetupConfig _setupConfig;
         private readonly IWizardRouter _router;

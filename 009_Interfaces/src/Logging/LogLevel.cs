@@ -6,7 +6,7 @@ namespace Interfaces.Logging
     public enum LogLevel
     {
         INFO,
-        WARNING,
+        WARN,
         ERROR
     }
 }

@@ -154,7 +154,7 @@ namespace NB_Support {
                                 cpuGen = Convert.ToInt32(each.Substring(2, 1));
 
                                 if (processorName.IgnoreCaseContains("Xeon") && biosDate.Year > 2018)//Xeon marketing name was changed
-                                    firstTreeDigit = GetCpuGenByMarketingName(string.IsNullOrEmpty(MarketingName) ? MarketingName : "", true);
+                                    firstTreeDigit = GetCpuGenByMarketingName(MarketingName, true);
                                 break;
                             }
                             catch { break; }
@@ -183,8 +183,7 @@ namespace NB_Support {
                     // Some Intel Processor Names (e.g. i5-1035G4 and i7-1065G7) do not follow rule. Use GetCpuGenByMarketingName() instead.
                     if (firstTreeDigit > 0 && biosDate.Year > 2018 && firstTreeDigit < 8 && !processorName.IgnoreCaseContains("Xeon"))
                     {
-                        // This passes MarketingName only when it is empty, as above.
-                        firstTreeDigit = GetCpuGenByMarketingName(string.IsNullOrEmpty(MarketingName) ? MarketingName : "", true);
+                        firstTreeDigit = GetCpuGenByMarketingName(MarketingName, true);
                     }
                 }
                 else if (biosDate.Year > 2018 && processorName.IgnoreCaseContains("AMD"))
@@ -430,7 +429,7 @@ namespace NB_Support {
             {
                 // The exception list is read from Data\NB.dat under the SDK work folder, or under
                 // the entry assembly's folder when the registry value is missing.
-                Object regObj = Registry.LocalMachine.GetValue(@"SOFTWARE\WOW6432Node\PELRAVEL\One Dragon Center\Component\SDK\WorkDir");
+                Object regObj = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\WOW6432Node\PELRAVEL\One Dragon Center\Component\SDK", "WorkDir", null);
                 if (regObj == null)
                 {
                     instalDirPath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
