@@ -64,6 +64,13 @@ namespace TorvoLor
 
         public static void WriteEventLog(string sMessage)
         {
+            // Application log, under the service's name as its event source.
+            try
+            {
+                System.Diagnostics.EventLog.WriteEntry(serviceName, sMessage);
+            }
+            catch
+            { }
         }
     }
 }

@@ -49,6 +49,13 @@ namespace TorvoLor
 
         private void WriteEventLog(string sMessage)
         {
+            // Application log, under the service's name as its event source.
+            try
+            {
+                System.Diagnostics.EventLog.WriteEntry(serviceName, sMessage);
+            }
+            catch
+            { }
         }
 
         #region Component Designer generated code

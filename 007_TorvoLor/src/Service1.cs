@@ -158,6 +158,13 @@ namespace TorvoLor
 
         private static void WriteEventLog(string sMessage)
         {
+            // Application log, under the service's name as its event source.
+            try
+            {
+                EventLog.WriteEntry(Program.serviceName, sMessage);
+            }
+            catch
+            { }
         }
 
         protected override void OnStart(string[] args)
@@ -567,13 +574,11 @@ namespace TorvoLor
             }
             catch
             {
-                // Fallback writes TorvoLor_Log.txt beside the executable with second precision; if
+                // Fallback writes the same record to TorvoLor_Log.txt beside the executable; if
                 // that raises IOException the record is dropped, and other exception types reach
                 // the caller.
                 try
                 {
-                    sLog = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + "," + sModule + "," + sLogType + "," + sFunction + "," + sLog;
-
                     using (System.IO.StreamWriter sw = new StreamWriter(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\TorvoLor_Log.txt", true))
                     {
                         sw.WriteLine(sLog);

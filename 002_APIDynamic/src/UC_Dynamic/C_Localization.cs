@@ -72,25 +72,23 @@ namespace UC_Dynamic
             string strDefaultLanguageResourcename = "Resource_en-US";
             try
             {
-                // Every merged dictionary is pointed at the chosen file until one ends up on the
-                // default English file.
+                // The merged dictionary that holds the default English file is pointed at the
+                // chosen file.
                 foreach (ResourceDictionary element in frameworkElement.Resources.MergedDictionaries)
                 {
-                    element.Source = new Uri("Language/" + LanguageResourceName + @".xaml", UriKind.Relative);
-
                     //load default language resource if current lanuage is not support
-                    if (element.Source.AbsolutePath.Contains(strDefaultLanguageResourcename))
+                    if (element.Source.OriginalString.Contains(strDefaultLanguageResourcename))
                     {
-                        string strTemp = element.Source.AbsoluteUri;
+                        string strTemp = element.Source.OriginalString;
                         try
                         {
-                            element.Source = new Uri(element.Source.AbsoluteUri.Replace(strDefaultLanguageResourcename, LanguageResourceName));
+                            element.Source = new Uri(strTemp.Replace(strDefaultLanguageResourcename, LanguageResourceName), UriKind.RelativeOrAbsolute);
                         }
                         catch (Exception)
                         {
                             // If the swapped URI cannot be built or loaded, the previous source is
                             // restored so the window keeps the English text.
-                            element.Source = new Uri(strTemp, UriKind.Relative);
+                            element.Source = new Uri(strTemp, UriKind.RelativeOrAbsolute);
                         }
                         break;
                     }

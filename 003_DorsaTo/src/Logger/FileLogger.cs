@@ -1,7 +1,7 @@
 using System;
 using System.IO;
-using CyviviaAppShared;
-using CyviviaAppShared.Logging;
+using MvaAppShared;
+using MvaAppShared.Logging;
 
 namespace DorsaTo.Logger
 {

@@ -1,5 +1,5 @@
-using CyviviaAppShared;
-using CyviviaAppShared.Logging;
+using MvaAppShared;
+using MvaAppShared.Logging;
 using System.Collections.Generic;
 using DorsaTo.DependencyInjection;
 
@@ -14,7 +14,7 @@ namespace DorsaTo.Logger
             _taskService = taskService;
         }
 
-        public void Log(string message, MessageSeverity severity)
+        public void Log(string message, MessageSeverity severity = MessageSeverity.Info)
         {
             Log(new LogMessage(message, severity));
         }

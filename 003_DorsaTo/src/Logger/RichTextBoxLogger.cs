@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
-using CyviviaAppShared.Logging;
+using MvaAppShared.Logging;
 using DorsaTo.ViewModels;
 
 namespace DorsaTo.Logger

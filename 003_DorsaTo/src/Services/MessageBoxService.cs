@@ -1,5 +1,5 @@
 using System.Windows;
-using CyviviaAppShared.Services;
+using MvaAppShared.Services;
 
 namespace DorsaTo.Services
 {

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
 using MvaAppShared.Logging;
@@ -40,7 +41,7 @@ namespace DorsaTo.ViewModels
 
         #region Protected methods
 
-        protected virtual void onPropertyChanged(string propertyName)
+        protected virtual void onPropertyChanged([CallerMemberName] string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }

@@ -5,7 +5,7 @@ namespace MvaAppShared.Logging
         /// <summary>
         /// Convenience overload that builds a LogMessage from text and severity.
         /// </summary>
-        void Log(string message, MessageSeverity severity);
+        void Log(string message, MessageSeverity severity = MessageSeverity.Info);
 
         void Log(LogMessage message);
     }

@@ -1,7 +1,8 @@
 namespace MvaAppShared.Logging
 {
     /// <summary>
-    /// Ordinals rise with severity, except SignalDetected, which marks detection events.
+    /// Ordinals rise with severity, except SignalDetected, which marks detection events, and the
+    /// members after Exception, which are appended so that the existing ordinals stay as they are.
     /// </summary>
     public enum MessageSeverity
     {
@@ -10,6 +11,9 @@ namespace MvaAppShared.Logging
         SignalDetected,
         Warning,
         Error,
-        Exception
+        Exception,
+        Verbose,
+        Raw,
+        Critical
     }
 }

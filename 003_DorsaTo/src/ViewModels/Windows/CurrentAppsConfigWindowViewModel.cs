@@ -1,8 +1,8 @@
 using System;
 using System.Windows.Input;
-using CyviviaAppNetFrameworkShared.Services;
-using CyviviaAppNetFrameworkShared.Services.Diagnose.ProblemDetectors;
-using CyviviaAppShared.Logging;
+using MvaAppNetFrameworkShared.Services;
+using MvaAppNetFrameworkShared.Services.Diagnose.ProblemDetectors;
+using MvaAppShared.Logging;
 using DorsaTo.Logger;
 
 namespace DorsaTo.ViewModels.Windows
@@ -73,7 +73,7 @@ namespace DorsaTo.ViewModels.Windows
             return createCommand(commandName, () =>
             {
                 _context.AppConfigurationContext = _appsConfigService.GetAppsConfiguration();
-                _context.DefaultCaptureDevice = _audioDevicesEnumerator.GetDefaultCyviviaMicrophone();
+                _context.DefaultCaptureDevice = _audioDevicesEnumerator.GetDefaultMvaMicrophone();
                 _context.Drivers = _driversService.GetDrivers();
                 _context.IsConfigValid = isConfigValid;
 

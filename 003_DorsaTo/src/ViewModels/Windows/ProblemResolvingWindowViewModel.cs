@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CyviviaAppNetFrameworkShared.Services;
-using CyviviaAppNetFrameworkShared.Services.Diagnose;
-using CyviviaAppNetFrameworkShared.Services.Diagnose.ProblemDetectors;
-using CyviviaAppNetFrameworkShared.Services.WindowsServices;
-using CyviviaAppShared.Logging;
+using MvaAppNetFrameworkShared.Services;
+using MvaAppNetFrameworkShared.Services.Diagnose;
+using MvaAppNetFrameworkShared.Services.Diagnose.ProblemDetectors;
+using MvaAppNetFrameworkShared.Services.WindowsServices;
+using MvaAppShared.Logging;
 
 namespace DorsaTo.ViewModels.Windows
 {

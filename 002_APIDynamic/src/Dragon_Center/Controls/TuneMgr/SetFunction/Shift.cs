@@ -19,7 +19,7 @@ namespace Dragon_Center.Controls.TuneMgr.SetFunction
 	/// through WMI when its major version is 2 or higher, otherwise as a text request over a named
 	/// pipe.
 	/// </summary>
-	public class Shift
+	public class Shift : INotifyPropertyChanged
 	{
 		[DllImport("kernel32.dll", SetLastError = true)]
 		private extern static bool CallNamedPipe(

@@ -1,0 +1,6 @@
+namespace DorsaTo.ViewModels
+{
+    public interface IMainWindowViewModel : IViewModelBase
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MvaAppNetFrameworkShared.Services.Logging
+{
+    /// <summary>
+    /// A driver parameter, so a change takes effect after an OS restart.
+    /// </summary>
+    public interface ISecondStageDumpsHandler : ILogsHandler
+    {
+    }
+}
