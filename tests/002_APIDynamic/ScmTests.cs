@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using API_Dynamic;
 using Xunit;
 
@@ -38,6 +40,17 @@ namespace Pelravel.Tests.APIDynamic
         public void UnknownClassGivesMinusOne()
         {
             Assert.Equal(-1, SCM.LoadWMIValue("PELRAVEL_Unknown", 0));
+        }
+
+        [Fact]
+        public void WinFnSwapTogglesBitFourOfEcE8AndRecordsItInTheFirmwareVariable()
+        {
+            string variable = Path.Combine(machine.Folder, "uefi", "PelravelDCVarData-{DD96BAAF-145E-4F56-B1CF-193256298E99}");
+            WinAndFnChange.Set_EC_Mem_Flag_Of_WinAndFnKeyChange(false);
+            Assert.Equal(0x15, machine.Ec[0xE8]);
+            Assert.Equal(new byte[] { 1, 1 }, File.ReadAllBytes(variable).Take(2));
+            WinAndFnChange.Set_EC_Mem_Flag_Of_WinAndFnKeyChange(true);
+            Assert.Equal(0x05, machine.Ec[0xE8]);
         }
 
         [Fact]
