@@ -402,11 +402,8 @@ namespace TorvoLor
                 // 当ServiceInstall.exe被删除
                 if (ServiceInstallerSCM.ServiceIsInstalled(Program.serviceName))
                 {
-                    // 那么就停止这个服务
-                    if (ServiceInstallerSCM.GetServiceStatus(Program.serviceName) == ServiceState.Running)
-                        ServiceInstallerSCM.StopService(Program.serviceName);
-
-                    // 然后卸载服务
+                    // 然后卸载服务: Uninstall deletes it first and then stops it, as stopping ends
+                    // this process.
                     ServiceInstallerSCM.Uninstall(Program.serviceName);
                 }
             }

@@ -168,6 +168,30 @@ namespace Pelravel.Tests.TorvoLorService
             Assert.Equal("1", WMI.readWMI(@"root\WMI", "PELRAVEL_Software", "Software", 0));
         }
 
+        [Fact]
+        public void DeletingServiceInstallExeStopsAndUninstallsTheRunningService()
+        {
+            string installer = Path.Combine(Path.GetDirectoryName(typeof(Service1).Assembly.Location), "ServiceInstall.exe");
+            string table = Path.Combine(machine.Folder, "services.txt");
+            string lockFile = Path.Combine(machine.Folder, "PELRAVEL_Foundation_Service.lock");
+            File.WriteAllText(installer, "installer");
+            File.WriteAllText(table, Program.serviceName + "=" + typeof(Service1).Assembly.Location + "\n");
+            ServiceInstallerSCM.StartService(Program.serviceName);
+            try
+            {
+                File.Delete(installer);
+                for (int i = 0; i < 300 && File.Exists(lockFile); i++)
+                    Thread.Sleep(100);
+                Assert.False(File.Exists(lockFile));
+                Assert.Equal("", File.ReadAllText(table));
+            }
+            finally
+            {
+                if (ServiceInstallerSCM.GetServiceStatus(Program.serviceName) == ServiceState.Running)
+                    ServiceInstallerSCM.StopService(Program.serviceName);
+            }
+        }
+
         [Theory]
         [InlineData(2047999, true)]
         [InlineData(2048000, false)]

@@ -102,15 +102,17 @@ namespace IXTERIO {
 		}
 
 		/// <summary>
-		/// Stops the service if it runs, then deletes it from the service control manager.
+		/// Deletes the service from the service control manager, then stops it if it runs (a running
+		/// service is marked for deletion and removed once it has stopped, so a service can
+		/// uninstall itself).
 		/// </summary>
 		public static void Uninstall(string serviceName) {
 			IntPtr scm = OpenSCManager(SC_MANAGER_CONNECT);
 			try {
 				IntPtr service = OpenExistingService(scm, serviceName, SERVICE_QUERY_STATUS | SERVICE_STOP | DELETE);
 				try {
-					if ( QueryState(service) != ServiceState.Stopped ) { StopService(service); }
 					if ( !DeleteService(service) ) { throw new ApplicationException("Could not delete service " + serviceName + ", error " + Marshal.GetLastWin32Error()); }
+					if ( QueryState(service) != ServiceState.Stopped ) { StopService(service); }
 				} finally {
 					CloseServiceHandle(service);
 				}
