@@ -4,6 +4,8 @@ using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.ServiceProcess;
+using DorsaTo.ViewModels.Windows;
 using Microsoft.Win32;
 using MvaAppApiShared.Info;
 using MvaAppApiShared.Settings;
@@ -134,23 +136,25 @@ namespace Pelravel.Tests.MvaAppShared
         }
 
         [Fact]
-        public void ProblemDetectorsNamesListAllSevenDetectors()
+        public void ServicesRepairStartsAStoppedServiceAndTheRunGoesOnPastOneThatFailsToStart()
         {
+            var controller = new FakeWindowsServiceController();
+            controller.Services["AarSvc_1a2b"] = ServiceControllerStatus.Stopped;
+            controller.Services[MvaConsts.IntelAudioServiceName] = ServiceControllerStatus.Stopped;
+            controller.Disabled.Add("AarSvc_1a2b");
+            var aarServiceHandler = new AarServiceHandler(controller, new TaskService());
             IProblemDetector[] detectors =
             {
-                new TestAppsLanguagesConfigurationProblemDetector(null),
-                new TestAppsPrivacySettingsProblemDetector(null),
-                new WindowsServicesProblemDetector(new IWindowsServiceHandler[0]),
-                new EnableLuaProblemDetector(null),
-                new ApoProblemDetector(null),
-                new AppConfigurationToVaLocaleMapProblemDetector(null),
+                new WindowsServicesProblemDetector(new IWindowsServiceHandler[] { aarServiceHandler, new IntelAudioServiceHandler(controller, new TaskService(), _registryService) }),
                 new IntelMvaExtensionNotInstalledProblemDetector()
             };
+            var viewModel = new ProblemResolvingWindowViewModel(new RecordingLoggerService(), new ProblemDetectorsCollection(detectors), aarServiceHandler, null);
 
-            var names = new ProblemDetectorsCollection(detectors).ProblemDetectorsNames.ToArray();
+            viewModel.ResolveProblems(new ProblemDetectionContext());
 
-            Assert.Equal(detectors.Select(x => x.Name), names);
-            Assert.Equal(7, names.Distinct().Count());
+            Assert.Equal(ServiceControllerStatus.Running, controller.Services[MvaConsts.IntelAudioServiceName]);
+            Assert.Equal(new[] { "Intel Audio Service is not running" }, viewModel.ResolvedProblemsSource);
+            Assert.Equal(new[] { "AAR Service is not running", $"Intel MVA extension ({MvaConsts.IntelMvaExtensionInfName}) is not installed" }, viewModel.NotResolvedProblemsSource);
         }
 
         private static MvaAppConfiguration configuration(IMvaAppInfo application, string language) =>

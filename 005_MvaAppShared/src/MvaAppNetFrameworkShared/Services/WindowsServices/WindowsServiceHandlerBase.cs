@@ -74,16 +74,24 @@ namespace MvaAppNetFrameworkShared.Services.WindowsServices
             while (true)
             {
                 await _taskService.Delay(MvaConsts.ServiceStatusPollingIntervalMs);
-                if (!IsServiceAvailable)
+                try
                 {
-                    continue;
-                }
+                    if (!IsServiceAvailable)
+                    {
+                        continue;
+                    }
 
-                var status = Service.Status;
-                if (status != _lastStatus)
+                    var status = Service.Status;
+                    if (status != _lastStatus)
+                    {
+                        _lastStatus = status;
+                        ServiceStatusChanged?.Invoke(this, new WindowsServiceStatusChangedEventArgs(status));
+                    }
+                }
+                catch (Exception)
                 {
-                    _lastStatus = status;
-                    ServiceStatusChanged?.Invoke(this, new WindowsServiceStatusChangedEventArgs(status));
+                    // The service may have been removed (and created again): look it up again next time.
+                    _service = null;
                 }
             }
         }

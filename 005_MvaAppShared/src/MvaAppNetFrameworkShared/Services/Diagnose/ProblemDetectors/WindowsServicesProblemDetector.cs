@@ -31,9 +31,9 @@ namespace MvaAppNetFrameworkShared.Services.Diagnose.ProblemDetectors
                 {
                     handler.Service.Start(TimeSpan.FromSeconds(15));
                 }
-                catch (System.ServiceProcess.TimeoutException)
+                catch (Exception exception) when (exception is InvalidOperationException || exception is System.ServiceProcess.TimeoutException)
                 {
-                    // The service stays in the errors found after the repair.
+                    // A disabled service or a failed start: it stays in the errors found after the repair.
                 }
             }
         }
