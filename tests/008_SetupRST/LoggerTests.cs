@@ -45,7 +45,7 @@ namespace Pelravel.Tests.SetupRST
             Directory.Delete(directory, true);
         }
 
-        private static string[] ReadLines(string path)
+        internal static string[] ReadLines(string path)
         {
             using(var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             using(var reader = new StreamReader(stream))

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -8,6 +7,7 @@ using SetupRST.Tools;
 using SetupRST.Tools.Driver;
 using SetupRST.Tools.EmbeddedResource;
 using SetupRST.Tools.Inf;
+using SetupRST.Tools.Logging;
 using SetupRST.Tools.Platform;
 using SetupRST.Tools.SetupProcedures;
 using SetupRST.Tools.SystemApi;
@@ -20,6 +20,7 @@ namespace Pelravel.Tests.SetupRST
         private readonly FileSystem _fileSystem = new FileSystem();
         private readonly SecureDirectory _workDirectory;
         private readonly DriverRepository _drivers;
+        private readonly Logger _logger;
         private readonly SetupModel _model;
 
         public SetupModelTests()
@@ -31,38 +32,18 @@ namespace Pelravel.Tests.SetupRST
             _workDirectory = new SecureDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()), _fileSystem);
             var installer = new DriverInstaller(new NativeDriverInstaller());
             _drivers = new DriverRepository(new EmbeddedResourceExtractor(typeof(DriverRepository).Assembly), _fileSystem);
+            _logger = new Logger(new LoggerConfig { LogDirPath = _workDirectory.SecurePath, LogFileName = "setup.log", ArchiveFileName = "setup.old.log", ArchiveAboveSize = 1 << 20 },
+                new ObjectDecoder(), new LogEntryFormatter(new[] { LogOutputField.MESSAGE }), _fileSystem, path => new SecureDirectory(path, _fileSystem));
             _model = new SetupModel(
-                new BaseSetupProcedure(_drivers, infs, _workDirectory, hardware, installer, installer, registry, version),
+                new BaseSetupProcedure(_drivers, infs, _workDirectory, hardware, installer, installer, registry, version, _logger),
                 new ExtractDriversSetupProcedure(_drivers, _fileSystem),
-                new PlatformConfiguration(_drivers, infs, _workDirectory, hardware, registry, version));
+                new PlatformConfiguration(_drivers, infs, _workDirectory, hardware, registry, version), _logger);
         }
 
         public void Dispose()
         {
+            _logger.Dispose();
             _workDirectory.Dispose();
-        }
-
-        [Fact]
-        public async Task ExtractDriversModeExtractsTheBundlesWithTheirInfsAndProgressEndsAt100()
-        {
-            var destination = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            var progress = new List<int>();
-            _model.ProgressChanged += (sender, value) => progress.Add(value);
-
-            var result = await _model.RunSetup(new SetupConfig { ConfiguredMode = SetupMode.ExtractDrivers, ExtractDriversRootPath = destination });
-
-            Assert.True(result.IsSuccessful);
-            Assert.False(result.NeedReboot);
-            Assert.Empty(result.Errors);
-            Assert.Equal(100, progress.Last());
-            Assert.Equal(progress.OrderBy(value => value), progress);
-            var infs = new InfRepository(new InfParser(_fileSystem), _fileSystem);
-            infs.Load(_drivers);
-            Assert.Equal(Path.Combine(destination, "VmdDriver", "VmdDriver.inf"), infs.VmdInfDocument.Path);
-            Assert.NotEmpty(infs.VmdInfDocument.DeviceIds);
-            Assert.Equal("Extension", infs.HsaExtensionInfDocument.ClassName);
-            Assert.Equal("SoftwareComponent", infs.HsaComponentInfDocument.ClassName);
-            Directory.Delete(destination, true);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -25,8 +26,8 @@ namespace Pelravel.Tests.SetupRST
         /// <summary>
         /// The wizard as the composition root joins it, with stand-ins for what only Windows has: the
         /// CIM device list (every device asked for is present, so the VMD controller is there), the
-        /// service list (no pinning service), the OS check (a supported platform with VMD) and the
-        /// restart, which is never asked here.
+        /// service list (no pinning service), the OS check (a supported Windows) and the restart,
+        /// which is never asked here. The driver install runs on the newdev stand-in.
         /// </summary>
         private class WizardOnThisMachine : CompositionRoot
         {
@@ -42,7 +43,17 @@ namespace Pelravel.Tests.SetupRST
 
             protected override IPlatformConfiguration CreatePlatformConfiguration(IDriverRepository driverRepository,
                 IInfRepository infRepository, ISecureDirectory workDirectory, IHardwareChecker hardwareChecker,
-                IRegistryApi registryApi, Version kitVersion) => new SupportedVmdPlatform();
+                IRegistryApi registryApi, Version kitVersion) => new SupportedWindows(base.CreatePlatformConfiguration(
+                    driverRepository, infRepository, workDirectory, hardwareChecker, registryApi, kitVersion));
+        }
+
+        private class WizardWithoutDevices : WizardOnThisMachine
+        {
+            public WizardWithoutDevices(List<WindowsError> exitCodes) : base(exitCodes)
+            {
+            }
+
+            protected override IHardwareChecker CreateHardwareChecker() => new NoPnpDevices();
         }
 
         private class EveryDevicePresent : IHardwareChecker
@@ -64,21 +75,37 @@ namespace Pelravel.Tests.SetupRST
             public bool RestartSystem() => false;
         }
 
-        private class SupportedVmdPlatform : IPlatformConfiguration
+        /// <summary>
+        /// The platform as the wizard detects it, but on a Windows that meets the VMD driver's target OS.
+        /// </summary>
+        private class SupportedWindows : IPlatformConfiguration
         {
-            public bool IsVmdSupported => true;
+            private readonly IPlatformConfiguration _detected;
+            public SupportedWindows(IPlatformConfiguration detected) => _detected = detected;
+            public bool IsVmdSupported => _detected.IsVmdSupported;
             public bool IsPlatformSupported => true;
-            public VersionChange VersionChange => VersionChange.Clean;
-            public void DetectPlatformConfiguration() { }
-            public bool CheckDeviceSupport(IInfDocument infDocument) => true;
+            public VersionChange VersionChange => _detected.VersionChange;
+            public void DetectPlatformConfiguration() => _detected.DetectPlatformConfiguration();
+            public bool CheckDeviceSupport(IInfDocument infDocument) => _detected.CheckDeviceSupport(infDocument);
+        }
+
+        /// <summary>
+        /// The lines the wizard's logger has written since it was created.
+        /// </summary>
+        private static string[] LoggedByThisRun(CompositionRoot root)
+        {
+            var lines = LoggerTests.ReadLines(Path.Combine(root.Logger.LogPath, "SetupRST.log"));
+            return lines.Skip(Array.FindLastIndex(lines, line => line.Contains("Logging initiated"))).ToArray();
         }
 
         [Fact]
-        public async Task WizardGoesFromWelcomeThroughTheLicenseToTheFailureOfTheDriverInstall()
+        public async Task WizardGoesFromWelcomeThroughTheLicenseToTheDriverInstallAndItsFinish()
         {
             var exitCodes = new List<WindowsError>();
+            using(var machine = new MachineFolder())
             using(var wizard = new WizardOnThisMachine(exitCodes))
             {
+                File.WriteAllText(Path.Combine(machine.Folder, "newdev.reboot"), "");
                 var main = wizard.MainViewModel;
                 var shown = new List<string>();
                 main.PropertyChanged += (sender, e) =>
@@ -108,8 +135,7 @@ namespace Pelravel.Tests.SetupRST
                 ((DriverSetupWarningNoteViewModel)main.CurrentStep).NextCommand.Execute(null);
                 ((UserInterfaceRequestViewModel)main.CurrentStep).NextCommand.Execute(null);
 
-                // The setup runs on; here the Windows driver-install call (newdev.dll) is missing.
-                for(var waited = 0; !(main.CurrentStep is SetupFailedViewModel) && waited < 300; waited++)
+                for(var waited = 0; !(main.CurrentStep is FinishSetupViewModel) && waited < 300; waited++)
                 {
                     await Task.Delay(100);
                 }
@@ -118,15 +144,56 @@ namespace Pelravel.Tests.SetupRST
                 {
                     "WelcomeViewDataTemplate", "LicenseViewDataTemplate", "DriverSetupWarningNoteDataTemplate",
                     "LicenseViewDataTemplate", "DriverSetupWarningNoteDataTemplate", "UserInterfaceRequestDataTemplate",
-                    "SetupProgressDataTemplate", "SetupFailedDataTemplate"
+                    "SetupProgressDataTemplate", "FinishSetupDataTemplate"
                 }, shown);
                 Assert.True(wizard.SetupConfig.IsUiInstallationScheduled);
-                var failed = (SetupFailedViewModel)main.CurrentStep;
-                Assert.Equal(new[] { new ErrorCodesHandler().GetUserFriendlyMessage(InternalErrorCode.Setup_InstallationFailed) },
-                    failed.ErrorMessages);
-                failed.QuitCommand.Execute(null);
-                Assert.Equal(new[] { WindowsError.INSTALL_FAILURE }, exitCodes.ToArray());
+                // The VMD driver goes onto its controller (DIIRFLAG_FORCE_INF), then the two HSA packages.
+                var installed = File.ReadAllLines(Path.Combine(machine.Folder, "newdev.txt")).Select(line => line.Split('\t')).ToArray();
+                Assert.Equal(new[] { "2 VmdDriver.inf", "0 HsaExtension.inf", "0 HsaComponent.inf" },
+                    installed.Select(line => line[0] + " " + Path.GetFileName(line[1])));
+                Assert.Contains("VMD storage controller", File.ReadAllText(installed[0][1]));
+                main.CloseCommand.Execute(null);
+                main.YesCommand.Execute(null);
+                Assert.Equal(new[] { WindowsError.SUCCESS_REBOOT_REQUIRED }, exitCodes.ToArray());
+                Assert.Equal(new[] { "Setup mode VmdComponents", "Setup exits with SUCCESS_REBOOT_REQUIRED" },
+                    LoggedByThisRun(wizard).Where(line => line.Contains("Setup ")).Select(line => line.Split('|')[2].Trim()));
             }
+        }
+
+        [Fact]
+        public async Task WithoutADeviceForTheVmdDriverTheWizardEndsOnTheFailureStep()
+        {
+            using(var wizard = new WizardWithoutDevices(new List<WindowsError>()))
+            {
+                await wizard.StartAsync();
+                Assert.Equal(new[] { new ErrorCodesHandler().GetUserFriendlyMessage(InternalErrorCode.Setup_PlatformNotSupported) },
+                    ((SetupFailedViewModel)wizard.MainViewModel.CurrentStep).ErrorMessages);
+            }
+        }
+
+        /// <summary>
+        /// SetupRST.exe -extractdrivers &lt;folder&gt;, run twice into the same folder, then without the folder.
+        /// </summary>
+        [Fact]
+        public async Task ExtractDriversFillsTheFolderEachTimeAndFailsWithoutIt()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            var exitCodes = new List<WindowsError>();
+            string[] log = null;
+            foreach(var args in new[] { new[] { "-extractdrivers", folder }, new[] { "-extractdrivers", folder }, new[] { "-extractdrivers" } })
+            {
+                using(var program = new WizardOnThisMachine(exitCodes))
+                {
+                    Assert.True(await program.RunCommandLineAsync(args));
+                    log = LoggedByThisRun(program);
+                }
+            }
+
+            Assert.Equal(new[] { WindowsError.SUCCESS, WindowsError.SUCCESS, WindowsError.INSTALL_FAILURE }, exitCodes.ToArray());
+            Assert.Equal(new[] { "HsaComponent.inf", "HsaExtension.inf", "VmdDriver.inf" },
+                Directory.GetFiles(folder, "*", SearchOption.AllDirectories).Select(Path.GetFileName).OrderBy(name => name));
+            Assert.Contains(log, line => line.Contains("Setup error code CommandLineParser_MissingArgument"));
+            Directory.Delete(folder, true);
         }
 
         [Fact]

@@ -4,7 +4,8 @@ namespace SetupRST
 {
     /// <summary>
     /// Starts the wizard: the composition root builds and joins the pieces, the window shows the
-    /// main view model, and the process exits with the code of the step that closes it.
+    /// main view model, and the process exits with the code of the step that closes it. A command
+    /// line with a job of its own (-extractdrivers) runs that job instead, without a window.
     /// </summary>
     public partial class App : Application
     {
@@ -25,6 +26,10 @@ namespace SetupRST
                 root.Router.MoveToErrorStep(args.Exception);
                 args.Handled = true;
             };
+            if(await root.RunCommandLineAsync(e.Args))
+            {
+                return;
+            }
 
             var window = new MainWindow { DataContext = root.MainViewModel };
             // The system close (Alt+F4) takes the path of the close button; only the exit action

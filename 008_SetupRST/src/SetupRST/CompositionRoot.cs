@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Interfaces;
 using Interfaces.Core;
@@ -28,6 +29,7 @@ namespace SetupRST
     /// main view model and router; StartAsync then detects the platform, loads the license and
     /// shows the first step. It holds no WPF type: App gives it the exit action and disposes it at
     /// exit. The Create* methods make the pieces that only Windows has (CIM, services, OS version).
+    /// RunCommandLineAsync runs the command line's job in place of the wizard.
     /// </summary>
     public class CompositionRoot : IDisposable
     {
@@ -43,6 +45,8 @@ namespace SetupRST
         private readonly IPlatformConfiguration _platformConfiguration;
         private readonly ILicenseLoader _licenseLoader;
         private readonly ISetupStepViewModelsFactory _stepsFactory;
+        private readonly SetupModel _setupModel;
+        private readonly Action<WindowsError> _exit;
 
         public CompositionRoot(Action<WindowsError> exitAction)
         {
@@ -82,14 +86,14 @@ namespace SetupRST
             _licenseLoader = new LicenseLoader(new EmbeddedResourceExtractor(wizardAssembly));
 
             var driverInstaller = new DriverInstaller(new NativeDriverInstaller());
-            var setupModel = new SetupModel(
+            _setupModel = new SetupModel(
                 new BaseSetupProcedure(driverRepository, infRepository, _workDirectory, hardwareChecker,
-                    driverInstaller, driverInstaller, registryApi, kitVersion),
+                    driverInstaller, driverInstaller, registryApi, kitVersion, Logger),
                 new ExtractDriversSetupProcedure(driverRepository, fileSystem),
-                _platformConfiguration);
+                _platformConfiguration, Logger);
             var errorCodesHandler = new ErrorCodesHandler();
             _stepsFactory = new SetupStepViewModelsFactory(
-                new Lazy<ISetupModel>(() => setupModel),
+                new Lazy<ISetupModel>(() => _setupModel),
                 new Lazy<ILicenseLoader>(() => _licenseLoader),
                 new Lazy<ISystemRestartApi>(CreateSystemRestartApi),
                 new Lazy<IPlatformConfiguration>(() => _platformConfiguration),
@@ -97,11 +101,12 @@ namespace SetupRST
                 kitVersion,
                 new Lazy<IErrorCodesHandler>(() => errorCodesHandler));
 
-            MainViewModel = new MainViewModel(code =>
+            _exit = code =>
             {
                 Logger.Info("Setup exits with {value1}", code);
                 exitAction(code);
-            });
+            };
+            MainViewModel = new MainViewModel(_exit);
             // The router closes through the prompt, so a step's CloseReason decides the exit code.
             Router = new WizardRouter(_stepsFactory, SetupConfig, errorCodesHandler, MainViewModel.SwitchStep,
                 MainViewModel.InvokeApplicationClose);
@@ -117,7 +122,8 @@ namespace SetupRST
 
         /// <summary>
         /// The platform's properties and the license are read by the steps, so both are ready
-        /// before the welcome step is built. An unsupported platform ends on the failure step.
+        /// before the welcome step is built. An unsupported platform, or one without a device that the
+        /// VMD driver's INF matches, ends on the failure step.
         /// </summary>
         public async Task StartAsync()
         {
@@ -131,7 +137,7 @@ namespace SetupRST
                 return;
             }
 
-            if(!_platformConfiguration.IsPlatformSupported)
+            if(!_platformConfiguration.IsPlatformSupported || !_platformConfiguration.IsVmdSupported)
             {
                 MoveToFailure(InternalErrorCode.Setup_PlatformNotSupported);
                 return;
@@ -141,6 +147,23 @@ namespace SetupRST
             await _licenseLoader.LoadLicenseAsync();
             MainViewModel.IsLoadingPanelOpened = false;
             Router.MoveToStep(Router.WelcomeViewModel);
+        }
+
+        /// <summary>
+        /// "-extractdrivers &lt;folder&gt;" copies the driver packages to the folder without the wizard and
+        /// exits with 0, or 1603 on failure. Any other command line is left to the wizard (false).
+        /// </summary>
+        public async Task<bool> RunCommandLineAsync(string[] args)
+        {
+            if(args.FirstOrDefault() != "-extractdrivers")
+            {
+                return false;
+            }
+
+            SetupConfig.ConfiguredMode = SetupMode.ExtractDrivers;
+            SetupConfig.ExtractDriversRootPath = args.ElementAtOrDefault(1);
+            _exit((await _setupModel.RunSetup(SetupConfig)).IsSuccessful ? WindowsError.SUCCESS : WindowsError.INSTALL_FAILURE);
+            return true;
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Interfaces;
 using Interfaces.Core;
 using Interfaces.Core.Platform;
+using Interfaces.Logging;
 using Interfaces.SetupProcedures;
 using SetupRST.Tools.SetupProcedures;
 
@@ -10,20 +11,23 @@ namespace SetupRST.Tools
 {
     /// <summary>
     /// Runs the procedure of the configured mode: the base installation for VmdComponents and
-    /// Default, the extraction for ExtractDrivers. Progress always ends with exactly 100.
+    /// Default, the extraction for ExtractDrivers. Progress always ends with exactly 100. The log
+    /// gets the mode and each error code of the result.
     /// </summary>
     public class SetupModel : ISetupModel
     {
         private readonly IBaseSetupProcedure _baseSetupProcedure;
         private readonly IExtractDriversSetupProcedure _extractDriversSetupProcedure;
         private readonly IPlatformConfiguration _platformConfiguration;
+        private readonly ILogger _logger;
 
         public SetupModel(IBaseSetupProcedure baseSetupProcedure, IExtractDriversSetupProcedure extractDriversSetupProcedure,
-            IPlatformConfiguration platformConfiguration)
+            IPlatformConfiguration platformConfiguration, ILogger logger)
         {
             _baseSetupProcedure = baseSetupProcedure;
             _extractDriversSetupProcedure = extractDriversSetupProcedure;
             _platformConfiguration = platformConfiguration;
+            _logger = logger;
         }
 
         public event EventHandler<int> ProgressChanged;
@@ -42,6 +46,18 @@ namespace SetupRST.Tools
         /// </summary>
         public async Task<ISetupResult> RunSetup(ISetupConfig config)
         {
+            _logger.Info("Setup mode {value1}", config.ConfiguredMode);
+            var result = await RunConfiguredMode(config);
+            foreach(var code in result.Errors)
+            {
+                _logger.Error("Setup error code " + code);
+            }
+
+            return result;
+        }
+
+        private async Task<ISetupResult> RunConfiguredMode(ISetupConfig config)
+        {
             var progress = new ProgressRelay(value => ProgressChanged?.Invoke(this, value));
             try
             {
@@ -57,6 +73,12 @@ namespace SetupRST.Tools
                     _baseSetupProcedure.WillInstallHsa = config.IsUiInstallationScheduled;
                     return await _baseSetupProcedure.RunSetup(progress);
                 case SetupMode.ExtractDrivers:
+                    // The folder is the argument of the command line's -extractdrivers.
+                    if(config.ExtractDriversRootPath == null)
+                    {
+                        return SetupResult.Failure(InternalErrorCode.CommandLineParser_MissingArgument);
+                    }
+
                     _extractDriversSetupProcedure.DestinationRootDirectory = config.ExtractDriversRootPath;
                     return await _extractDriversSetupProcedure.RunSetup(progress);
                 default:

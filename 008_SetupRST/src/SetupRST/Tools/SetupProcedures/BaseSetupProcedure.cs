@@ -7,6 +7,7 @@ using Interfaces.Core.Driver;
 using Interfaces.Core.Hardware;
 using Interfaces.Core.Inf;
 using Interfaces.Core.SystemApi;
+using Interfaces.Logging;
 using Interfaces.SetupProcedures;
 using SetupRST.Tools.Platform;
 
@@ -14,7 +15,8 @@ namespace SetupRST.Tools.SetupProcedures
 {
     /// <summary>
     /// Installs the VMD driver on its controller, then, when WillInstallHsa, the HSA extension and
-    /// component (their failure is a warning), and records the kit version in the registry.
+    /// component (their failure is a warning), and records the kit version in the registry. An
+    /// exception it turns into an error code goes to the log.
     /// </summary>
     public class BaseSetupProcedure : IBaseSetupProcedure, IBaseSetupProcedureMethods
     {
@@ -26,10 +28,11 @@ namespace SetupRST.Tools.SetupProcedures
         private readonly IRebootPendingApi _rebootPending;
         private readonly IRegistryApi _registryApi;
         private readonly Version _kitVersion;
+        private readonly ILogger _logger;
 
         public BaseSetupProcedure(IDriverRepository driverRepository, IInfRepository infRepository,
             ISecureDirectory workDirectory, IHardwareChecker hardwareChecker, IDriverInstaller driverInstaller,
-            IRebootPendingApi rebootPending, IRegistryApi registryApi, Version kitVersion)
+            IRebootPendingApi rebootPending, IRegistryApi registryApi, Version kitVersion, ILogger logger)
         {
             _driverRepository = driverRepository;
             _infRepository = infRepository;
@@ -39,6 +42,7 @@ namespace SetupRST.Tools.SetupProcedures
             _rebootPending = rebootPending;
             _registryApi = registryApi;
             _kitVersion = kitVersion;
+            _logger = logger;
         }
 
         public bool WillInstallHsa { get; set; }
@@ -59,6 +63,7 @@ namespace SetupRST.Tools.SetupProcedures
             }
             catch(SetupException ex)
             {
+                _logger.Error(ex);
                 return SetupResult.Failure(ex.ErrorCode);
             }
 
@@ -94,10 +99,12 @@ namespace SetupRST.Tools.SetupProcedures
             }
             catch(SetupException ex)
             {
+                _logger.Error(ex);
                 return SetupResult.Failure(ex.ErrorCode);
             }
-            catch(Exception)
+            catch(Exception ex)
             {
+                _logger.Error(ex);
                 return SetupResult.Failure(InternalErrorCode.Setup_InstallationFailed);
             }
         }
@@ -157,15 +164,16 @@ namespace SetupRST.Tools.SetupProcedures
             return result.IsSuccessful ? result : new SetupResult(true, false, new[] { InternalErrorCode.SetupProcedure_HsaInstallationFailed });
         }
 
-        private static async Task<ISetupResult> TryOptional(Func<Task> step, InternalErrorCode warning)
+        private async Task<ISetupResult> TryOptional(Func<Task> step, InternalErrorCode warning)
         {
             try
             {
                 await step();
                 return new SetupResult(true, false);
             }
-            catch(Exception)
+            catch(Exception ex)
             {
+                _logger.Warn(ex, warning.ToString());
                 return new SetupResult(true, false, new[] { warning });
             }
         }

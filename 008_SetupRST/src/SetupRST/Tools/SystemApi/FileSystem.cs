@@ -1,5 +1,6 @@
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Security.AccessControl;
 using Interfaces.Core.SystemApi;
 
@@ -74,9 +75,20 @@ namespace SetupRST.Tools.SystemApi
             return File.ReadAllLines(path);
         }
 
+        /// <summary>
+        /// Replaces files that are already there, so a second extraction into a folder succeeds.
+        /// </summary>
         public void ExtractFromZip(string archiverFileName, string destinationPath)
         {
-            ZipFile.ExtractToDirectory(archiverFileName, destinationPath);
+            using(var archive = ZipFile.OpenRead(archiverFileName))
+            {
+                foreach(var entry in archive.Entries.Where(file => file.Name.Length > 0))
+                {
+                    var path = Path.Combine(destinationPath, entry.FullName);
+                    Directory.CreateDirectory(Path.GetDirectoryName(path));
+                    entry.ExtractToFile(path, true);
+                }
+            }
         }
 
         public Stream OpenStream(string path, FileMode mode, FileAccess access, FileShare share)
