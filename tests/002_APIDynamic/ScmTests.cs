@@ -51,6 +51,12 @@ namespace Pelravel.Tests.APIDynamic
             Assert.Equal(new byte[] { 1, 1 }, File.ReadAllBytes(variable).Take(2));
             WinAndFnChange.Set_EC_Mem_Flag_Of_WinAndFnKeyChange(true);
             Assert.Equal(0x05, machine.Ec[0xE8]);
+
+            // Firmware without the polling read: the flag byte is left as it is.
+            string methods = machine.Table("root/wmi", "PELRAVEL_ACPI").Replace(".tsv", ".methods");
+            File.WriteAllLines(methods, File.ReadAllLines(methods).Where(l => !l.StartsWith("PlatformEcInfoPollingRead")));
+            WinAndFnChange.Set_EC_Mem_Flag_Of_WinAndFnKeyChange(false);
+            Assert.Equal(0x05, machine.Ec[0xE8]);
         }
 
         [Fact]

@@ -20,6 +20,7 @@ namespace Pelravel.Tests.APIDynamic
             machine.Ec = ec;
             Shift shift = new Shift(new WmiAcpiLib2());
             shift.InitiateShiftMode();
+            Assert.Equal(0xC0, ShiftByte(version));
 
             shift.CurrentShiftType = Shift.ShiftType.SportMode;
             Assert.Equal(0xC4, ShiftByte(version));

@@ -18,6 +18,7 @@ namespace API_Dynamic
             string basekeypath = @"SYSTEM\CurrentControlSet\Enum\DISPLAY";
             RegistryKey loadkeys = Registry.LocalMachine.OpenSubKey(basekeypath);
             string[] subkeyNames = loadkeys.GetSubKeyNames();  //SW50811_H
+            loadkeys.Close();
             int subKeyCount = subkeyNames.Length;
             bool myResult = false;
             for (int i = 0; i < subKeyCount; i++)
@@ -46,6 +47,7 @@ namespace API_Dynamic
             string basekeypath = @"SYSTEM\CurrentControlSet\Enum\DISPLAY";
             RegistryKey loadkeys = Registry.LocalMachine.OpenSubKey(basekeypath);
             string[] subkeyNames = loadkeys.GetSubKeyNames();  //SW50811_H
+            loadkeys.Close();
             int subKeyCount = subkeyNames.Length;
             bool myResult = false;
             for (int i = 0; i < subKeyCount; i++)

@@ -67,9 +67,9 @@ namespace API_Dynamic
                     success = CallNamedPipe("\\\\.\\pipe\\simple", inBuf, (uint)(WMIClass_MethodName_InstanceName_sample.Length + 1), outBuf,
                                        360, out bytesRead, 0);
                 }
-                // The reply is parsed even if every call failed. The buffer then holds
-                // uninitialized memory, and TryParse decides the result.
-                string strOutBuf = Marshal.PtrToStringAnsi(outBuf);
+                // The reply is read only when a call succeeded; otherwise the buffer holds
+                // uninitialized memory, and the null string fails TryParse.
+                string strOutBuf = success ? Marshal.PtrToStringAnsi(outBuf) : null;
                 Marshal.FreeHGlobal(inBuf);
                 Marshal.FreeHGlobal(outBuf);
 
@@ -91,7 +91,7 @@ namespace API_Dynamic
                         success = CallNamedPipe("\\\\.\\pipe\\simple", inBuf, (uint)(WMIClass_MethodName_InstanceName_sample.Length + 1), outBuf,
                                            360, out bytesRead, 0);
                     }
-                    strOutBuf = Marshal.PtrToStringAnsi(outBuf);
+                    strOutBuf = success ? Marshal.PtrToStringAnsi(outBuf) : null;
                     Marshal.FreeHGlobal(inBuf);
                     Marshal.FreeHGlobal(outBuf);
 
@@ -159,6 +159,8 @@ namespace API_Dynamic
                 }
                 else
                 {
+                    Marshal.FreeHGlobal(inBuf);
+                    Marshal.FreeHGlobal(outBuf);
                     return (int)(-1);
                 }
             }

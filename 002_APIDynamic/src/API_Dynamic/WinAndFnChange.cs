@@ -126,6 +126,8 @@ namespace API_Dynamic
                 }
                 else
                 {
+                    Marshal.FreeHGlobal(inBuf);
+                    Marshal.FreeHGlobal(outBuf);
                     return 0;
                 }
                 return result;
@@ -178,29 +180,34 @@ namespace API_Dynamic
         /// </summary>
         internal static void Set_EC_Mem_Flag_Of_WinAndFnKeyChange(bool isChangeLoacation = false)
         {
-            // 0xFF stays in place if the version 2 or later read fails. The write below would then
-            // start from all bits set.
+            // Nothing is written, neither the variable nor the byte, if the read fails.
             byte[] targetdata = new byte[1] { 0xFF };
+            bool isReadSuccess = false;
             if (_wmiAcpiLib2.WmiMajorVersion >= 2)
             {
                 // With WMI version 2 or later, the byte comes from the WMI polling read. Older
                 // versions read it through the service instead.
                 WmiAcpiLib2.InvokeResults WMIResults = _wmiAcpiLib2.InvokeWmiMethod(WmiAcpiLib2.Methods.PlatformEcInfoPollingRead, 0x01, new byte[8]);
-                if (WMIResults.InvokeMethodResult && WMIResults.Flag > 0)
+                if (isReadSuccess = WMIResults.InvokeMethodResult && WMIResults.Flag > 0)
                 {
                     targetdata = new byte[1] { WMIResults.Data[0] };
                 }
             }
             else
             {
-                targetdata = PELRAVEL_App_Service_ReadMemory(Flag_Of_WinAndFnKeyChange);
+                targetdata = BitConverter.GetBytes(PELRAVEL_App_Service_ReadMemoryEC(Flag_Of_WinAndFnKeyChange, out isReadSuccess));
+            }
+            if (!isReadSuccess)
+            {
+                return;
             }
 
             if (isNewWinFnKeyFunction)
             {
                 byte[] dc_value = new byte[4096];
                 // dc_size is the length the firmware reports. It is passed back on write, so the
-                // variable keeps its size. Only the first two bytes change.
+                // variable keeps its size. Only the first two bytes change. A variable that could
+                // not be read is not written.
                 Int32 dc_size = GetUEFIVariableEx("PelravelDCVarData", "{DD96BAAF-145E-4F56-B1CF-193256298E99}", dc_value);
 
                 // Only the low byte is modified. For example, 0x05 | 0x10 = 0x15, and 0x15 & 0xEF
@@ -234,7 +241,8 @@ namespace API_Dynamic
                     }
                     //Change the data has been set 
                     dc_value[1] = 0x01;
-                    SetUEFIVariableEx("PelravelDCVarData", "{DD96BAAF-145E-4F56-B1CF-193256298E99}", dc_value, dc_size);
+                    if (dc_size > 0)
+                        SetUEFIVariableEx("PelravelDCVarData", "{DD96BAAF-145E-4F56-B1CF-193256298E99}", dc_value, dc_size);
                 }
                 else
                 {
@@ -259,7 +267,8 @@ namespace API_Dynamic
                     }
                     //Change the data has been set 
                     dc_value[1] = 0x01;
-                    SetUEFIVariableEx("PelravelDCVarData", "{DD96BAAF-145E-4F56-B1CF-193256298E99}", dc_value, dc_size);
+                    if (dc_size > 0)
+                        SetUEFIVariableEx("PelravelDCVarData", "{DD96BAAF-145E-4F56-B1CF-193256298E99}", dc_value, dc_size);
                 }
 
                 targetdata[0] = BitConverter.GetBytes(final_value)[0];
@@ -280,8 +289,7 @@ namespace API_Dynamic
                 else
                 {
                     // ToUInt32 needs at least 4 bytes. In this path targetdata comes from
-                    // ReadMemory, which always returns 4, so bytes 1 to 3 are written back as they
-                    // were read.
+                    // ReadMemoryEC, 4 bytes, so bytes 1 to 3 are written back as they were read.
                     PELRAVEL_App_Service_WriteMemory(Flag_Of_WinAndFnKeyChange, BitConverter.ToUInt32(targetdata, 0));
                 }
             }

@@ -64,11 +64,17 @@ namespace Feature_Manager
 				Process proc = new Process();
 
 				// Relaunches the same executable through the UAC prompt, and the unelevated
-				// process then shuts down.
+				// process then shuts down, also when the prompt is declined.
 				proc.StartInfo.FileName = args[0];
 				proc.StartInfo.Arguments = "DC_start";
 				proc.StartInfo.Verb = "runas";
-				proc.Start();
+				try
+				{
+					proc.Start();
+				}
+				catch (System.ComponentModel.Win32Exception)
+				{
+				}
 				Shutdown();
 			}
 		}

@@ -79,9 +79,11 @@ namespace Feature_Manager
 			try
 			{
 				using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", strSQL_where))
+				using (ManagementObjectCollection results = searcher.Get())
 				{
-					foreach (ManagementObject obj in searcher.Get())
+					foreach (ManagementObject obj in results)
 					{
+						obj.Dispose();
 						return true;
 					}
 				}

@@ -357,6 +357,8 @@ namespace Dragon_Center.Controls.TuneMgr.SetFunction
 					}
 					else
 					{
+						Marshal.FreeHGlobal(pMSIWMIIO);
+						Marshal.FreeHGlobal(pResult);
 						return BuildShiftModeValueAccordingToCurrentSettings();
 					}
 				}
@@ -462,7 +464,7 @@ namespace Dragon_Center.Controls.TuneMgr.SetFunction
 
 		/// <summary>
 		/// Each get starts a hidden cmd.exe and returns the token that follows the first token
-		/// containing "GUID". The setter discards its value.
+		/// containing "GUID", or null when there is none. The setter discards its value.
 		/// </summary>
 		public string Power_Options_GUID
 		{
@@ -490,6 +492,8 @@ namespace Dragon_Center.Controls.TuneMgr.SetFunction
 				}
 
 				string[] GUID_get = p.StandardOutput.ReadToEnd().Split(' ');
+				p.WaitForExit();
+				p.Dispose();
 
 				bool bool_get = false;
 				foreach (string GUID_value in GUID_get)
@@ -507,7 +511,7 @@ namespace Dragon_Center.Controls.TuneMgr.SetFunction
 					}
 
 				}
-				return power_Options_GUID.ToString();
+				return power_Options_GUID;
 
 			}
 			set
@@ -628,6 +632,7 @@ namespace Dragon_Center.Controls.TuneMgr.SetFunction
 
 			currentShiftModeValueInEC = CalculateNewShiftModeValueInEC(currentShiftModeValueInEC, ShiftModeCalcType.Active);
 			currentShiftModeValueInEC = CalculateNewShiftModeValueInEC(currentShiftModeValueInEC, ShiftModeCalcType.ChangeToCurrentShiftType, isS3);
+			SetShiftModeValueInEC(currentShiftModeValueInEC);
 
 			m_bIsInitializing = false;
 		}
