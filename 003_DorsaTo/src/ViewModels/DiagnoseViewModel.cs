@@ -4,7 +4,9 @@ using MvaAppNetFrameworkShared.Services;
 using MvaAppShared;
 using MvaAppShared.Logging;
 using DorsaTo.Views.Windows;
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Windows;
 using System.Windows.Input;
 
@@ -177,7 +179,7 @@ namespace DorsaTo.ViewModels
                     MessageBox.Show("Collecting dumps may take a while. Please do not close application until next message box is shown");
                     // The timestamp format yyyy_MM_dd__HH_mm_ss has one-second resolution, so two
                     // runs within the same second build the same path.
-                    string dumpfilePath = $"C:\\Users\\{_osInfo.UserName}\\Desktop\\Mva_Dumps_{_timeService.DateTimeNow:yyyy_MM_dd__HH_mm_ss}.zip";
+                    string dumpfilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), $"Mva_Dumps_{_timeService.DateTimeNow:yyyy_MM_dd__HH_mm_ss}.zip");
                     // Wait blocks the worker thread that runs the command, not the UI thread, so
                     // the second message box appears only after collection ends. A failed
                     // collection throws AggregateException here, which createCommand logs, and the

@@ -54,7 +54,7 @@ namespace DorsaTo.ViewModels
 
         public bool CanExecute(object parameter)
         {
-            return _predicate == null || (_predicate(parameter) && !_isRunning);
+            return !_isRunning && (_predicate == null || _predicate(parameter));
         }
 
         public void Execute(object parameter)
