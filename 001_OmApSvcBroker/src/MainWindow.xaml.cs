@@ -539,11 +539,15 @@ namespace OmApSvcBroker
             { Cfunction.Log("[Error] init WLanCoclass Exception: " + e.Message.ToString()); }
 
             // An immediate check with firstStart true pushes both radio states to the controller
-            // even when they match the defaults. After that a 3 s timer pushes only changes.
+            // even when they match the defaults. After that a 3 s timer, made once and kept
+            // across resumes, pushes only changes.
             CheckRadioManagerStatus(true);
-            Timer_CheckRadioManagerStatus = new System.Timers.Timer(3000);
-            Timer_CheckRadioManagerStatus.Elapsed += Timer_CheckRadioManagerStatus_Elapsed;
-            Timer_CheckRadioManagerStatus.Enabled = true;
+            if (Timer_CheckRadioManagerStatus == null)
+            {
+                Timer_CheckRadioManagerStatus = new System.Timers.Timer(3000);
+                Timer_CheckRadioManagerStatus.Elapsed += Timer_CheckRadioManagerStatus_Elapsed;
+                Timer_CheckRadioManagerStatus.Enabled = true;
+            }
         }
 
         /// <summary>
@@ -1089,14 +1093,13 @@ namespace OmApSvcBroker
 
         /// <summary>
         /// This pushes both mute states unconditionally, so the controller matches the OS at start
-        /// and after resume. It assumes both endpoints were created, and a null endpoint throws on
-        /// its Mute property.
+        /// and after resume. An endpoint that could not be created is skipped.
         /// </summary>
         private void SetEndpointsMuteStatus()
         {
             Cfunction.Log("SetEndpointsMuteStatus().");
-            Vol_mute = eRender.Mute;
-            Mic_mute = eCapture.Mute;
+            if (eRender != null) Vol_mute = eRender.Mute;
+            if (eCapture != null) Mic_mute = eCapture.Mute;
         }
 
         /// <summary>

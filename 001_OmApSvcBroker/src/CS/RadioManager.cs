@@ -54,7 +54,7 @@ namespace OmApSvcBroker.CS
                 }
 
             }
-            catch { };
+            catch (Exception e) { hResult = e.HResult; };
             return hResult;
         }
 
@@ -97,18 +97,20 @@ namespace OmApSvcBroker.CS
                     }
                 }
             }
-            catch
+            catch (Exception e)
             {
                 // This only changes the local parameter copy, so the caller never sees it; the
-                // return value is still the last hResult.
+                // exception's HRESULT is returned.
                 RadioState = DEVICE_RADIO_STATE.DRS_RADIO_ON;
+                hResult = e.HResult;
             };
             return hResult;
         }
 
         /// <summary>
         /// Reports the state of the last radio in the collection, because each pass overwrites
-        /// RadioState. With zero radios, or after an exception, the result stays DRS_RADIO_ON.
+        /// RadioState. With zero radios, or after an exception, the result stays DRS_RADIO_ON; an
+        /// exception's HRESULT is returned.
         /// </summary>
         public static int GetWlanRadioStatus(IMediaRadioManager WLanIMediaRadioManager, out DEVICE_RADIO_STATE RadioState)
         {
@@ -152,9 +154,10 @@ namespace OmApSvcBroker.CS
 
                 }
             }
-            catch
+            catch (Exception e)
             {
                 RadioState = DEVICE_RADIO_STATE.DRS_RADIO_ON;
+                hResult = e.HResult;
             };
             return hResult;
         }
@@ -201,9 +204,10 @@ namespace OmApSvcBroker.CS
 
                 }
             }
-            catch
+            catch (Exception e)
             {
                 RadioState = DEVICE_RADIO_STATE.DRS_RADIO_ON;
+                hResult = e.HResult;
             };
             return hResult;
         }

@@ -18,9 +18,9 @@ namespace OmApSvcBroker.CS
         {
             string RecoveryPath = Environment.GetFolderPath(Environment.SpecialFolder.Windows) + @"\RE_DRIVE\RECOVERYCD_ISO";
             int count = 0;
-            // Registry.GetValue returns null when the key itself is missing, so ToString would
-            // throw here. The "0" default covers only a missing value.
-            count = Convert.ToInt32(Registry.GetValue(MainWindow.str__NB_registry, "BackupToast", "0").ToString());
+            // Registry.GetValue returns null when the key itself is missing, and the "0" default
+            // covers only a missing value; Convert.ToInt32 reads null as 0.
+            count = Convert.ToInt32(Registry.GetValue(MainWindow.str__NB_registry, "BackupToast", "0"));
             if (count <= 2 && !String.IsNullOrEmpty(APP_ID) && System.IO.Directory.Exists(RecoveryPath)) {
                 
                 Cfunction.Log("Popup Backup Toast.");

@@ -27,6 +27,7 @@ namespace OmApSvcBroker.CS
             public bool splEnablePlatform;
         }
         WM2Data wm2DataInfo;
+        static ManagementEventWatcher watcherSilverMode;
         bool isWhisperMode = false;
         bool WhisperModeEnable = false;
 
@@ -116,7 +117,7 @@ namespace OmApSvcBroker.CS
             // The watcher listens for the value named WhisperMode, not the WhisperModeEnable value
             // this class writes, so its own writes do not fire it.
             WqlEventQuery query4 = new WqlEventQuery(@"SELECT * FROM RegistryValueChangeEvent WHERE Hive = 'HKEY_LOCAL_MACHINE'AND KeyPath = 'SOFTWARE\\Wow6432Node\\PELRAVEL\\" + MainWindow.str_Series + @"\\Component\\Base Module\\GeneralSetting' AND ValueName='WhisperMode'");
-            ManagementEventWatcher watcherSilverMode = new ManagementEventWatcher(query4);
+            watcherSilverMode = new ManagementEventWatcher(query4);
             watcherSilverMode.EventArrived += new EventArrivedEventHandler(WatcherWhisperMode_EventArrived);
             watcherSilverMode.Start();
 
@@ -130,10 +131,20 @@ namespace OmApSvcBroker.CS
             bool isWhispermode = IsWhisperMode; 
         }
 
+        /// <summary>
+        /// Also stops the watcher of the previous instance, which would otherwise call into the
+        /// unloaded library.
+        /// </summary>
         public void Release()
         {
             try
             {
+                if (watcherSilverMode != null)
+                {
+                    watcherSilverMode.Stop();
+                    watcherSilverMode.Dispose();
+                    watcherSilverMode = null;
+                }
                 RegistrWhisperModeCallback(false);
                 Unload2();
             }

@@ -113,12 +113,19 @@ namespace OmApSvcBroker.CS
         /// </summary>
         internal static void Set_EC_Mem_Flag_Of_WinAndFnKeyChange(bool isChangeLoacation = false)
         {
-            Byte[] ecBits = PELRAVEL_App_Service_ReadMemory(Flag_Of_WinAndFnKeyChange);
+            bool isReadSuccess;
+            Byte[] ecBits = BitConverter.GetBytes(PELRAVEL_App_Service_ReadMemoryEC(Flag_Of_WinAndFnKeyChange, out isReadSuccess));
+            // Without the new EC the UEFI flag and the EC bit go together, so neither is written
+            // when the EC word could not be read.
+            if (!isReadSuccess && !MainWindow.bool_SupportNewEC)
+            {
+                return;
+            }
             if (isNewWinFnKeyFunction)
             {
                 Byte[] data = new Byte[4096];
-                // ByteSize is reused as the write length. If the read returned 0, the write is
-                // sent with length 0.
+                // ByteSize is reused as the write length. If the read returned 0, nothing is
+                // written.
                 int ByteSize = GetUEFIVariableEx("PelravelDCVarData", "{DD96BAAF-145E-4F56-B1CF-193256298E99}", data);
                 var ecCurrectByte = ecBits[0];
                 var newBiosData = 0;
@@ -139,7 +146,8 @@ namespace OmApSvcBroker.CS
                             newBiosData = ecCurrectByte | 0x10;
                     }
                     data[1] = 1;
-                    SetUEFIVariableEx("PelravelDCVarData", "{DD96BAAF-145E-4F56-B1CF-193256298E99}", data, ByteSize);
+                    if (ByteSize > 0)
+                        SetUEFIVariableEx("PelravelDCVarData", "{DD96BAAF-145E-4F56-B1CF-193256298E99}", data, ByteSize);
                 }
                 else//changeLocation
                 {
@@ -158,7 +166,8 @@ namespace OmApSvcBroker.CS
                     }
 
                     data[1] = 1;
-                    SetUEFIVariableEx("PelravelDCVarData", "{DD96BAAF-145E-4F56-B1CF-193256298E99}", data, ByteSize);
+                    if (ByteSize > 0)
+                        SetUEFIVariableEx("PelravelDCVarData", "{DD96BAAF-145E-4F56-B1CF-193256298E99}", data, ByteSize);
                 }
 
                 // Only the low byte of the 32-bit EC word is replaced. The other three bytes are
@@ -241,11 +250,11 @@ namespace OmApSvcBroker.CS
 
         /// <summary>
         /// Retries once after 1 s on failure, or after 2 s on an exception. It returns 0 only when
-        /// the retry itself throws.
+        /// the retry itself throws. result is false when no read succeeded.
         /// </summary>
-        public static uint PELRAVEL_App_Service_ReadMemoryEC(ulong ECRam)
+        public static uint PELRAVEL_App_Service_ReadMemoryEC(ulong ECRam, out bool result)
         {
-            bool result = false;
+            result = false;
 
             NativeNamedPipeClient.ConnectNamedPipeServer(IntPtr.Zero);
             try
@@ -278,11 +287,16 @@ namespace OmApSvcBroker.CS
 
         /// <summary>
         /// isChangeValue is not used, so every call decrements the value at 0xFC00082C by one. A
-        /// stored 0 wraps to 0xFFFFFFFF.
+        /// stored 0 wraps to 0xFFFFFFFF. Nothing is written when the read fails.
         /// </summary>
         internal static void Set_QC_Function(bool isChangeValue)
         {
-            uint QCNum = PELRAVEL_App_Service_ReadMemoryEC(0xFC00082C);
+            bool isReadSuccess;
+            uint QCNum = PELRAVEL_App_Service_ReadMemoryEC(0xFC00082C, out isReadSuccess);
+            if (!isReadSuccess)
+            {
+                return;
+            }
             QCNum--;
             PELRAVEL_App_Service_WriteMemory(0xFC00082C, QCNum);
         }
