@@ -21,17 +21,19 @@ namespace BatteryCalibration
         }
 
         /// <summary>
-        /// The percentage must be within 0 to 1; otherwise DrawCpu throws on each worker.
+        /// The percentage must be within 0 to 1; otherwise DrawCpu throws on each worker. A load
+        /// already running is stopped first.
         /// </summary>
         public void SetAllThread(double percentage)
         {
+            DisableAllThread();
             for (int i = 0; i < 8; i++)
             {
                 // The for variable is shared across iterations, so each lambda needs its own copy
                 // of the core index.
                 int loadingMode = i;
-                // This pins the calling thread itself. A nonzero previous mask means core i
-                // exists, so the call doubles as that check.
+                // This pins the calling thread itself until the loop ends. A nonzero previous mask
+                // means core i exists, so the call doubles as that check.
                 if (NativeMethods.AssignCurrentThreadInCpu(i).ToInt32() > 0)
                 {
                     _threads[i] = new Thread(() =>
@@ -46,6 +48,7 @@ namespace BatteryCalibration
                 }
 
             }
+            NativeMethods.SetThreadAffinityMask(NativeMethods.GetCurrentThread(), System.Diagnostics.Process.GetCurrentProcess().ProcessorAffinity);
         }
 
         public void DisableAllThread()
