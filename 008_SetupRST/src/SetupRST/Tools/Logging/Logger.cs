@@ -55,8 +55,11 @@ namespace SetupRST.Tools.Logging
 
         public void ChangeConfig(ILoggerConfig config)
         {
-            _config = config;
-            SetupLogWriter();
+            lock(_writerLock)
+            {
+                _config = config;
+                SetupLogWriter();
+            }
         }
 
         public void Dispose()
@@ -156,7 +159,10 @@ namespace SetupRST.Tools.Logging
                     EventLogEntryType.Warning);
 
                 // Reopening the writer recovers after a failed archive left it null or closed.
-                SetupLogWriter();
+                lock(_writerLock)
+                {
+                    SetupLogWriter();
+                }
             }
         }
 
@@ -194,7 +200,7 @@ namespace SetupRST.Tools.Logging
             // Blank line separates sessions in the same file.
             _logWriter.WriteLine();
 
-            // Called while already inside the lock when reached through archiving; Monitor is
+            // Called while already inside the lock except from the constructor; Monitor is
             // reentrant, so this does not deadlock.
             Log("Logging initiated", LogLevel.INFO);
         }
