@@ -26,14 +26,17 @@ namespace LogWriter_GALVOVIK {
 
         
         /// <summary>
-        /// This lazy singleton has no lock, so two threads that start together can each build an
-        /// instance, and each one trims the log again.
+        /// This lazy singleton is built under a lock, so two threads that start together share one
+        /// instance and the log is trimmed once.
         /// </summary>
         private static LogWriter __globalInstance = null;
+        private static readonly object __globalInstanceLock = new object();
         public static LogWriter GlobalInstance {
             get {
-                if ( __globalInstance == null ) {
-                    __globalInstance = new LogWriter();
+                lock ( __globalInstanceLock ) {
+                    if ( __globalInstance == null ) {
+                        __globalInstance = new LogWriter();
+                    }
                 }
 
                 return __globalInstance;
