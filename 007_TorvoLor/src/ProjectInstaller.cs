@@ -36,8 +36,10 @@ namespace TorvoLor
         private void serviceInstaller1_AfterInstall(object sender, InstallEventArgs e)
         {
             WriteEventLog("AfterInstall enter");
-            ServiceController service = new ServiceController(serviceInstaller1.ServiceName);
-            service.Start();
+            using (ServiceController service = new ServiceController(serviceInstaller1.ServiceName))
+            {
+                service.Start();
+            }
             WriteEventLog("AfterInstall end");
         }
 

@@ -108,6 +108,7 @@ namespace TorvoLor
                     {
                         WriteLog("TorvoLor", "Log", "WriteRegistryRestartPC_OneDragonCenter", "Restart_PC registry is already existed.(One Dragon Center)");
                     }
+                    pelraVelRegistryKey.Close();
                 }
             }
             catch (Exception ex)
@@ -137,6 +138,7 @@ namespace TorvoLor
                     {
                         WriteLog("TorvoLor", "Log", "WriteRegistryRestartPC_PELRAVELCenter", "Restart_PC registry is already existed.(PELRAVEL Center)");
                     }
+                    pelraVelRegistryKey.Close();
                 }
             }
             catch (Exception ex)
@@ -264,8 +266,9 @@ namespace TorvoLor
             }
             catch (Exception ex)
             {
-                // An exception skips every remaining step above; it is swallowed, so the SCM still
-                // sees a successful start.
+                // An exception skips every remaining step above; it is logged and swallowed, so the
+                // SCM still sees a successful start.
+                WriteLog("TorvoLor", "Exception", "OnStart", ex.ToString());
                 WinIO.freeWinIO();
             }
         }
