@@ -7,7 +7,8 @@
  * Start runs mono-service on the executable with the lock file <folder>/<name, '_' for ' '>.lock
  * and the folder as working directory. While its lock file names a live process the service is
  * start-pending, and running once that process handles SIGTERM (mono-service sets that up after
- * OnStart); stop sends SIGTERM to the process and waits for it to end (unless it is the caller).
+ * OnStart); stop sends SIGTERM to the process and waits for it to end (unless it is the caller),
+ * sending it again while it runs.
  */
 #include <errno.h>
 #include <signal.h>
@@ -201,9 +202,14 @@ int ControlService(void *handle, unsigned control, SERVICE_STATUS *status)
 		return 0;
 	}
 	kill(pid, SIGTERM);
-	/* A service that stops itself cannot wait for its own end (Windows' call does not wait either). */
-	for (i = 0; i < 300 && pid != getpid() && alive(pid); i++)
+	/* A service that stops itself cannot wait for its own end (Windows' call does not wait either).
+	   mono-service loses a SIGTERM that comes just after it starts catching it, so the signal is
+	   sent again every half second until the process ends. */
+	for (i = 1; i <= 300 && pid != getpid() && alive(pid); i++) {
 		nanosleep(&tick, NULL);
+		if (i % 5 == 0)
+			kill(pid, SIGTERM);
+	}
 	return QueryServiceStatus(handle, status);
 }
 
