@@ -188,7 +188,8 @@ namespace API_Dynamic
                 // With WMI version 2 or later, the byte comes from the WMI polling read. Older
                 // versions read it through the service instead.
                 WmiAcpiLib2.InvokeResults WMIResults = _wmiAcpiLib2.InvokeWmiMethod(WmiAcpiLib2.Methods.PlatformEcInfoPollingRead, 0x01, new byte[8]);
-                if (isReadSuccess = WMIResults.InvokeMethodResult && WMIResults.Flag > 0)
+                isReadSuccess = WMIResults.InvokeMethodResult && WMIResults.Flag > 0;
+                if (isReadSuccess)
                 {
                     targetdata = new byte[1] { WMIResults.Data[0] };
                 }
