@@ -848,7 +848,7 @@ namespace OmApSvcBroker
             // is stripped first.
             if (str1 != "" && Registry.GetValue(str1, "BatteryMode", "0").ToString() == "3" && Cfunction.AIChargerEnableOver2Weeks(str1.Replace(@"HKEY_LOCAL_MACHINE\", "")))
             {
-                Registry.SetValue(str__NB_registry, "AIChargerEnabledLongerThanThreshhold", (object)"1");
+                Registry.SetValue(str__NB_registry, "AIChargerEnabledLongerThanThreshhold", "1");
             }
         }
 

@@ -54,7 +54,7 @@ namespace OmApSvcBroker.CS
                 GetWhisperModeStatus(ref wm2DataInfo);
                 if (wm2DataInfo.WM2splenable != WhisperModeEnable)
                 {
-                    WhisperModeEnable = (bool)wm2DataInfo.WM2splenable;
+                    WhisperModeEnable = wm2DataInfo.WM2splenable;
 
                 if (WhisperModeEnable)
                 {
@@ -103,7 +103,7 @@ namespace OmApSvcBroker.CS
             if (wm2DataInfo.splEnablePlatform)
             {
                 GetWhisperModeStatus(ref wm2DataInfo);
-                WhisperModeEnable = (bool)wm2DataInfo.WM2splenable;
+                WhisperModeEnable = wm2DataInfo.WM2splenable;
 
                 if (WhisperModeEnable)
                 {
