@@ -54,7 +54,7 @@ namespace OmApSvcBroker.CS
                 }
 
             }
-            catch (Exception e) { hResult = e.HResult; };
+            catch (Exception e) { hResult = e.HResult; }
             return hResult;
         }
 
@@ -103,7 +103,7 @@ namespace OmApSvcBroker.CS
                 // exception's HRESULT is returned.
                 RadioState = DEVICE_RADIO_STATE.DRS_RADIO_ON;
                 hResult = e.HResult;
-            };
+            }
             return hResult;
         }
 
@@ -158,7 +158,7 @@ namespace OmApSvcBroker.CS
             {
                 RadioState = DEVICE_RADIO_STATE.DRS_RADIO_ON;
                 hResult = e.HResult;
-            };
+            }
             return hResult;
         }
 
@@ -208,7 +208,7 @@ namespace OmApSvcBroker.CS
             {
                 RadioState = DEVICE_RADIO_STATE.DRS_RADIO_ON;
                 hResult = e.HResult;
-            };
+            }
             return hResult;
         }
     }
