@@ -330,10 +330,10 @@ namespace OmApSvcBroker
             // The event is parsed on the WMI callback thread, but handling is queued to the UI
             // thread. The handlers show indicator windows and touch WPF objects, which must run on
             // the dispatcher thread.
-            int WMIEvent = int.Parse(mbo["PELRAVELEvt"].ToString());
+            int int_WMIEvent = int.Parse(mbo["PELRAVELEvt"].ToString());
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                WMIEventMath(WMIEvent);
+                WMIEventMath(int_WMIEvent);
             }));
         }
 
@@ -835,18 +835,18 @@ namespace OmApSvcBroker
         /// </summary>
         private void AIBattery_EventArrived()
         {
-            string str1 = "";
+            string str_AIBattery_registry = "";
             if (Registry.GetValue(this.str__NB_AIBattery_MCP_registry, "BatteryMode", null) != null)
             {
-                str1 = this.str__NB_AIBattery_MCP_registry;
+                str_AIBattery_registry = this.str__NB_AIBattery_MCP_registry;
             }
             else if (Registry.GetValue(this.str__NB_AIBattery_BC_registry, "BatteryMode", null) != null)
             {
-                str1 = this.str__NB_AIBattery_BC_registry;
+                str_AIBattery_registry = this.str__NB_AIBattery_BC_registry;
             }
             // The two-week check takes a path relative to HKEY_LOCAL_MACHINE, so the hive prefix
             // is stripped first.
-            if (str1 != "" && Registry.GetValue(str1, "BatteryMode", "0").ToString() == "3" && Cfunction.AIChargerEnableOver2Weeks(str1.Replace(@"HKEY_LOCAL_MACHINE\", "")))
+            if (str_AIBattery_registry != "" && Registry.GetValue(str_AIBattery_registry, "BatteryMode", "0").ToString() == "3" && Cfunction.AIChargerEnableOver2Weeks(str_AIBattery_registry.Replace(@"HKEY_LOCAL_MACHINE\", "")))
             {
                 Registry.SetValue(str__NB_registry, "AIChargerEnabledLongerThanThreshhold", "1");
             }

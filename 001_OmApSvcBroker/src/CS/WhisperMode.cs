@@ -116,8 +116,8 @@ namespace OmApSvcBroker.CS
 
             // The watcher listens for the value named WhisperMode, not the WhisperModeEnable value
             // this class writes, so its own writes do not fire it.
-            WqlEventQuery query4 = new WqlEventQuery(@"SELECT * FROM RegistryValueChangeEvent WHERE Hive = 'HKEY_LOCAL_MACHINE'AND KeyPath = 'SOFTWARE\\Wow6432Node\\PELRAVEL\\" + MainWindow.str_Series + @"\\Component\\Base Module\\GeneralSetting' AND ValueName='WhisperMode'");
-            watcherSilverMode = new ManagementEventWatcher(query4);
+            WqlEventQuery query = new WqlEventQuery(@"SELECT * FROM RegistryValueChangeEvent WHERE Hive = 'HKEY_LOCAL_MACHINE'AND KeyPath = 'SOFTWARE\\Wow6432Node\\PELRAVEL\\" + MainWindow.str_Series + @"\\Component\\Base Module\\GeneralSetting' AND ValueName='WhisperMode'");
+            watcherSilverMode = new ManagementEventWatcher(query);
             watcherSilverMode.EventArrived += new EventArrivedEventHandler(WatcherWhisperMode_EventArrived);
             watcherSilverMode.Start();
 
