@@ -106,12 +106,12 @@ namespace API_Dynamic
                 }
                 else
                 {
-                    return (int)(-1);
+                    return -1;
                 }
             }
             catch (System.Management.ManagementException)
             {
-                return (int)(-1);
+                return -1;
             }
             return DevicePowerState;
         }
@@ -161,7 +161,7 @@ namespace API_Dynamic
                 {
                     Marshal.FreeHGlobal(inBuf);
                     Marshal.FreeHGlobal(outBuf);
-                    return (int)(-1);
+                    return -1;
                 }
             }
             catch (System.Management.ManagementException)
@@ -177,7 +177,7 @@ namespace API_Dynamic
         internal static void SetWMIValue(string CT, bool OnOff, int int_Volume = 0)
         {
             int targetValue = 0;
-            int targetIndex = (int)(-1);
+            int targetIndex = -1;
             string ObjectName = "";
             switch (CT)
             {
@@ -185,7 +185,7 @@ namespace API_Dynamic
                     targetIndex = 0;
                     ObjectName = "Device";
                     targetValue = LoadWMIValue("PELRAVEL_Device", targetIndex);
-                    if (targetValue == (int)(-1))
+                    if (targetValue == -1)
                     {
                         return;
                     }
@@ -199,7 +199,7 @@ namespace API_Dynamic
                     targetIndex = 4;
                     ObjectName = "System";
                     targetValue = LoadWMIValue("PELRAVEL_System", targetIndex);
-                    if (targetValue == (int)(-1))
+                    if (targetValue == -1)
                     {
                         return;
                     }

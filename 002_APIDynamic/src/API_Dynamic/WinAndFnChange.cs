@@ -213,7 +213,7 @@ namespace API_Dynamic
 
                 // Only the low byte is modified. For example, 0x05 | 0x10 = 0x15, and 0x15 & 0xEF
                 // = 0x05.
-                Int32 _data = (int)targetdata[0];
+                Int32 _data = targetdata[0];
                 int final_value = 0;
                 // The four branches choose dc_value[0] and bit 4 from isChangeLoacation,
                 // isChangeKey and bios_ChangeKey. When bios_ChangeKey is set, bit 4 is forced the
@@ -296,7 +296,7 @@ namespace API_Dynamic
             }
             else
             {
-                Int32 _data = (int)targetdata[0];
+                Int32 _data = targetdata[0];
                 int final_value = 0;
                 // Without the new function, bit 4 is set when isChangeLoacation is false and
                 // cleared when it is true. The firmware variable is not touched.

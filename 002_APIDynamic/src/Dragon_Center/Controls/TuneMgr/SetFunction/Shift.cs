@@ -401,9 +401,9 @@ namespace Dragon_Center.Controls.TuneMgr.SetFunction
 		{
 			int newValue = ShiftModeValueInEC;
 
-			newValue &= ((int)0b11000011); // 解除頻率
-			newValue |= ((int)0b10000000); // 頻率控制功能啟動
-			newValue |= ((int)0b01000000); // 啟動Shift
+			newValue &= 0b11000011; // 解除頻率
+			newValue |= 0b10000000; // 頻率控制功能啟動
+			newValue |= 0b01000000; // 啟動Shift
 			return newValue;
 
 		}
