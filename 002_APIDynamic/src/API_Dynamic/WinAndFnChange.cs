@@ -170,7 +170,7 @@ namespace API_Dynamic
         {
             // Bit 4 of the low byte at this address is the swap flag. The same bit is set with
             // 0x10 and cleared with 0xEF below.
-            BitArray myReadBA = new BitArray(PELRAVEL_App_Service_ReadMemory(0xFC0008BF));
+            BitArray myReadBA = new BitArray(PELRAVEL_App_Service_ReadMemory(Flag_Of_WinAndFnKeyChange));
             return myReadBA[4];
         }
 
