@@ -2,7 +2,6 @@ using Microsoft.Win32;
 using System;
 using System.Collections;
 using System.Runtime.InteropServices;
-using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using IXTERIO;
