@@ -46,7 +46,7 @@ namespace API_Dynamic
         /// </summary>
         internal static int LoadDevicePowerState()
         {
-            int result = 0;
+            int index = 0;
             int DevicePowerState = 0;
             try
             {
@@ -55,8 +55,8 @@ namespace API_Dynamic
                 bool successResult = false;
                 bool success = false;
 
-                result = 0;
-                string WMIClass_MethodName_InstanceName_sample = "root\\WMI:Q:PELRAVEL_Device:Device:" + result.ToString();
+                index = 0;
+                string WMIClass_MethodName_InstanceName_sample = "root\\WMI:Q:PELRAVEL_Device:Device:" + index.ToString();
                 IntPtr inBuf = Marshal.StringToHGlobalAnsi(WMIClass_MethodName_InstanceName_sample);
                 IntPtr outBuf = Marshal.AllocHGlobal(360);
                 iRetryCount = 0;
@@ -79,8 +79,8 @@ namespace API_Dynamic
                 {
                     DevicePowerState = PowerState_DedicatedGPU;
 
-                    result = 2;
-                    WMIClass_MethodName_InstanceName_sample = "root\\WMI:Q:PELRAVEL_Device:Device:" + result.ToString();
+                    index = 2;
+                    WMIClass_MethodName_InstanceName_sample = "root\\WMI:Q:PELRAVEL_Device:Device:" + index.ToString();
                     inBuf = Marshal.StringToHGlobalAnsi(WMIClass_MethodName_InstanceName_sample);
                     outBuf = Marshal.AllocHGlobal(360);
                     iRetryCount = 0;
@@ -152,10 +152,10 @@ namespace API_Dynamic
                     Marshal.FreeHGlobal(inBuf);
                     Marshal.FreeHGlobal(outBuf);
 
-                    int PowerState_DedicatedGPU;
+                    int parsedValue;
                     if (successResult = int.TryParse(strOutBuf,
-                        out PowerState_DedicatedGPU))
-                        result = PowerState_DedicatedGPU;
+                        out parsedValue))
+                        result = parsedValue;
                 }
                 else
                 {

@@ -110,13 +110,13 @@ namespace API_Dynamic
                     Marshal.FreeHGlobal(inBuf);
                     Marshal.FreeHGlobal(outBuf);
 
-                    int PowerState_DedicatedGPU;
+                    int parsedValue;
                     if (myResult = int.TryParse(strOutBuf,
                         System.Globalization.NumberStyles.Integer,
                         System.Globalization.CultureInfo.InvariantCulture,
-                        out PowerState_DedicatedGPU))
+                        out parsedValue))
                     {
-                        result = PowerState_DedicatedGPU;
+                        result = parsedValue;
                     }
                     else
                     {
