@@ -7,7 +7,7 @@ namespace API_Dynamic
     class SCM
     {
         /// <summary>
-        /// The enum values are not used by the code shown in this file. SetWMIValue takes string
+        /// The enum values are not used by the code in this file. SetWMIValue takes string
         /// names instead.
         /// </summary>
         public enum ControlType
