@@ -87,9 +87,7 @@ namespace DorsaTo.ViewModels
         private void refreshAudioDeviceValues()
         {
             var defaultDevice = _audioDevicesEnumerator.GetDefaultMvaMicrophone();
-            // The cast to object makes this a reference null check, so any == operator overload on
-            // the device type is not used.
-            if((object)defaultDevice == null)
+            if(defaultDevice == null)
             {
                 // Guid is blanked as well, so the previous device's id is not left showing beside
                 // the placeholder name.

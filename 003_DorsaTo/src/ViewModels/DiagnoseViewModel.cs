@@ -111,7 +111,7 @@ namespace DorsaTo.ViewModels
             // The clean variant leaves IsUIEnabled alone. This command disables the UI itself and
             // re-enables it only when the window chain ends. With createCommand, the UI would be
             // re-enabled as soon as the first window was shown.
-            ICommand result = createCleanCommand(
+            return createCleanCommand(
                "Problems resolving",
                () =>
                {
@@ -138,8 +138,6 @@ namespace DorsaTo.ViewModels
                        };
                    });
                });
-
-            return result;
         }
 
         private void currentAppsConfigWindowClosed(object sender, System.EventArgs e, ProblemDetectionContext context)
@@ -172,7 +170,7 @@ namespace DorsaTo.ViewModels
 
         private ICommand createCollectDumpsCommand()
         {
-            ICommand result = createCommand(
+            return createCommand(
                 "Collect dumps",
                 () =>
                 {
@@ -187,8 +185,6 @@ namespace DorsaTo.ViewModels
                     _dumpCollectorService.CollectDumpsAsync(dumpfilePath).Wait();
                     MessageBox.Show("Collecting dumps finished. Dump file path: " + dumpfilePath);
                 });
-
-            return result;
         }
 
         #endregion

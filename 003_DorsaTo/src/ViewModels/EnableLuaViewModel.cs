@@ -75,7 +75,7 @@ namespace DorsaTo.ViewModels
 
         private ICommand createEnableLuaCommand()
         {
-            ICommand result = createCommand(
+            return createCommand(
                 "Setting EnableLua registry value",
                 () =>
                 {
@@ -97,8 +97,6 @@ namespace DorsaTo.ViewModels
                         showRestartOsMessageBox("EnableLUA value changed to 1");
                     }
                 });
-
-            return result;
         }
 
         private void showRestartOsMessageBox(string reason)

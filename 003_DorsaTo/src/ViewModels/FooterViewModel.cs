@@ -44,8 +44,7 @@ namespace DorsaTo.ViewModels
             #endif
 
             Version assemblyVersion = _mvaAppInfo.Version;
-            string result = $"Intel SST | Version: {assemblyVersion.Major}.{assemblyVersion.Minor}.{assemblyVersion.Build}.{assemblyVersion.Revision} | Build type: {buildType}";
-            return result;
+            return $"Intel SST | Version: {assemblyVersion.Major}.{assemblyVersion.Minor}.{assemblyVersion.Build}.{assemblyVersion.Revision} | Build type: {buildType}";
         }
 
         private void logFootprintText()

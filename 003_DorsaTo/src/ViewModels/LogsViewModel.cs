@@ -124,74 +124,62 @@ namespace DorsaTo.ViewModels
 
         private ICommand createEnableIntelKeywordDetectorAdapterLoggingCommand()
         {
-            ICommand result = createCommand(
+            return createCommand(
                "Enable IntelKeywordDetectorAdapter logger",
                () =>
                {
                    enableOrDisableIntelKeywordDetectorAdapterLogs(true);
                });
-
-            return result;
         }
 
         private ICommand createDisableIntelKeywordDetectorAdapterLoggingCommand()
         {
-            ICommand result = createCommand(
+            return createCommand(
                "Disable IntelKeywordDetectorAdapter logger",
                () =>
                {
                    enableOrDisableIntelKeywordDetectorAdapterLogs(false);
                });
-
-            return result;
         }
 
         private ICommand createOpenIntelKeywordDetectorAdapterLogsFolderCommand()
         {
-            ICommand result = createCommand(
+            return createCommand(
                "Open IntelKeywordDetectorAdapter logs folder",
                () =>
                {
                    openLogsFolder(_intelKeywordDetectorAdapterHandler);
                });
-
-            return result;
         }
 
         private ICommand createEnableSecondStageRawDumpsLoggingCommand()
         {
-            ICommand result = createCommand(
+            return createCommand(
                "Enable Second Stage Raw Dumps logging",
                () =>
                {
                    enableOrDisableSecondsStageRawDumpsLogging(true);
                });
-
-            return result;
         }
 
         private ICommand createDisableSecondStageRawDumpsLoggingCommand()
         {
-            ICommand result = createCommand(
+            return createCommand(
                "Disable Second Stage Raw Dumps logging",
                () =>
                {
                    enableOrDisableSecondsStageRawDumpsLogging(false);
                });
-
-            return result;
         }
 
         private ICommand createOpenSecondStageRawDumpsFolderCommand()
         {
-            ICommand result = createCommand(
+            return createCommand(
                "Open Second Stage Raw Dumps folder",
                () =>
                {
                    openLogsFolder(_secondStageDumpsHandler);
                });
-
-            return result;
         }
 
         /// <summary>

@@ -71,7 +71,7 @@ namespace DorsaTo.ViewModels
 
         protected ICommand createCommand(string commandName, Action actionCommand, Predicate<object> predicate = null)
         {
-            ICommand command = new DorsaToCommand(() =>
+            return new DorsaToCommand(() =>
             {
                 // This runs on the worker task started by DorsaToCommand. The UI stays disabled
                 // for the whole action, and finally re-enables it even when the action throws.
@@ -95,8 +95,6 @@ namespace DorsaTo.ViewModels
                 }
             },
             predicate);
-
-            return command;
         }
 
         /// <summary>
@@ -104,7 +102,7 @@ namespace DorsaTo.ViewModels
         /// </summary>
         protected ICommand createCleanCommand(string commandName, Action actionCommand, Predicate<object> predicate = null)
         {
-            ICommand command = new DorsaToCommand(() =>
+            return new DorsaToCommand(() =>
             {
                // Exception handling matches createCommand, but IsUIEnabled is never touched, so
                // the action must manage it itself.
@@ -120,8 +118,6 @@ namespace DorsaTo.ViewModels
                }
             },
             predicate);
-
-            return command;
         }
 
         #endregion
