@@ -283,14 +283,14 @@ namespace DorsaTo.ViewModels
             }
 
             // explorer.exe receives the directory path as its argument and opens that folder.
-            var elLogFilesPathProcesInfo =
+            var explorerStartInfo =
                 new ProcessStartInfo
                 {
                     Arguments = logsHandler.LogsDirectoryPath,
                     FileName = "explorer.exe"
                 };
 
-            _processHandler.Start(elLogFilesPathProcesInfo);
+            _processHandler.Start(explorerStartInfo);
         }
 
         /// <summary>
