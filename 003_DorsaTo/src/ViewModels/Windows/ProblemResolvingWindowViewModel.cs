@@ -192,8 +192,7 @@ namespace DorsaTo.ViewModels.Windows
 
         private bool restartOs()
         {
-            // The last argument is passed through unchanged; its meaning is defined by the restart
-            // service.
+            // On yes, the OS restarts 10 seconds later.
             return _osRestartService.ShowRestartOsWindow("At least of processed problems resolvers requires OS restart, do you want to do it now?", "OS restart required", 10);
         }
 
