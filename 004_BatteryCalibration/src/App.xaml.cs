@@ -20,8 +20,6 @@ namespace BatteryCalibration
             {
                 var assembly = Assembly.GetEntryAssembly();
                 var resource = $"{assembly.EntryPoint.DeclaringType.Namespace}.Dll.{new AssemblyName(args.Name).Name}.dll";
-                var exam = Assembly.GetExecutingAssembly();
-                var tt = exam.GetManifestResourceNames();
                 try
                 {
                     using (var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resource))

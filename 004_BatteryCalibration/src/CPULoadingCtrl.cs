@@ -110,8 +110,7 @@ namespace BatteryCalibration
         /// </summary>
         public static IntPtr AssignCurrentThreadInCpu(int cpuIndex)
         {
-            IntPtr Ptr_AffMark_t = SetThreadAffinityMask(GetCurrentThread(), new IntPtr(1 << cpuIndex));
-            return Ptr_AffMark_t;
+            return SetThreadAffinityMask(GetCurrentThread(), new IntPtr(1 << cpuIndex));
         }
     }
 }
