@@ -25,10 +25,10 @@ namespace BatteryCalibration
                 ManagementObjectCollection instances = mclass.GetInstances();
                 foreach (ManagementObject instance in instances)
                 {
-                    ManagementBaseObject inversion = instance.GetMethodParameters("WmiSetBrightness");
-                    inversion["Brightness"] = Brightness;
-                    inversion["Timeout"] = 0;
-                    instance.InvokeMethod("WmiSetBrightness", inversion, null);
+                    ManagementBaseObject inParams = instance.GetMethodParameters("WmiSetBrightness");
+                    inParams["Brightness"] = Brightness;
+                    inParams["Timeout"] = 0;
+                    instance.InvokeMethod("WmiSetBrightness", inParams, null);
                 }
                 success = true;
             }

@@ -31,14 +31,14 @@ namespace BatteryCalibration
             {
                 // The for variable is shared across iterations, so each lambda needs its own copy
                 // of the core index.
-                int loadingMode = i;
+                int cpuIndex = i;
                 // This pins the calling thread itself until the loop ends. A nonzero previous mask
                 // means core i exists, so the call doubles as that check.
                 if (NativeMethods.AssignCurrentThreadInCpu(i).ToInt32() > 0)
                 {
                     _threads[i] = new Thread(() =>
                     {
-                        NativeMethods.AssignCurrentThreadInCpu(loadingMode);
+                        NativeMethods.AssignCurrentThreadInCpu(cpuIndex);
                         // A 20000 ms period of 500 ms frames gives 40 frames. At 0.3, each frame
                         // spins 150 ms, then sleeps 350 ms.
                         DrawCpu(20000, 500, (index, count) => percentage);
