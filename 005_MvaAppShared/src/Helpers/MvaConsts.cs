@@ -4,9 +4,8 @@ using System.IO;
 namespace MvaAppShared.Helpers
 {
     /// <summary>
-    /// The paths, names, formats and data the MVA services use that no other file names. They are
-    /// this project's own choices, stated here once. Registry paths are relative, opened under the
-    /// hive named beside them.
+    /// The paths, names, formats and data the MVA services use. Registry paths are relative,
+    /// opened under the hive named beside them.
     /// </summary>
     public static class MvaConsts
     {
