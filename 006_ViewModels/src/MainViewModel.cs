@@ -25,10 +25,10 @@ namespace ViewModels
             // Receives the exit code of the step that is current when the app closes.
             _closeAction = closeAction;
             // Yes confirms the close prompt and exits with the current step's return code.
-            YesCommand = new RelayCommand((Action) CloseApp);
+            YesCommand = new RelayCommand(CloseApp);
             // No dismisses the prompt and leaves the wizard on the current step.
             NoCommand = new RelayCommand((Action) delegate { IsCloseDialogOpened = false; });
-            CloseCommand = new RelayCommand((Action) OpenCloseDialog);
+            CloseCommand = new RelayCommand(OpenCloseDialog);
         }
 
         /// <summary>
