@@ -39,7 +39,7 @@ namespace ViewModels.SetupSteps
         }
 
         /// <summary>
-        /// Either branch ends on the install mode step. The pinning warning only adds a stop before
+        /// Either branch ends on the user interface step. The pinning warning only adds a stop before
         /// it.
         /// </summary>
         private void Next()

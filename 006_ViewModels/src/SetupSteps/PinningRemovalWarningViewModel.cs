@@ -6,7 +6,7 @@ using ViewModels.Base;
 namespace ViewModels.SetupSteps
 {
     /// <summary>
-    /// Optional step between the driver warning note and the install mode step.
+    /// Optional step between the driver warning note and the user interface step.
     /// </summary>
     public class PinningRemovalWarningViewModel : StepViewModelBase, ISetupStepViewModel, INotifyPropertyChanged
     {
