@@ -154,8 +154,7 @@ namespace TorvoLor
         /// </summary>
         public static string GetExecutingDirectoryName()
         {
-            string directoryName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            return directoryName;
+            return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
         }
 
         private static void WriteEventLog(string sMessage)
