@@ -620,7 +620,7 @@ namespace TorvoLor
                         sCPUFanSpeedPercentage = sCPUFanSpeedPercentage + results.Data[7].ToString() + ";";
                     }
 
-                    WmiAcpiLib2.InvokeResults results2 = wmiAcpiLib.InvokeWmiMethod((WmiAcpiLib2.Methods)FanCPUT4Percentage, 1, new byte[3]);
+                    WmiAcpiLib2.InvokeResults results2 = wmiAcpiLib.InvokeWmiMethod(WmiAcpiLib2.Methods.PELRAVEL_GET_Temp_Request, 1, new byte[3]);
                     // Needs Data to hold at least 7 bytes; indexes 1 to 6 are read.
                     if (results2.InvokeMethodResult == true && results2.Flag > 0)
                     {

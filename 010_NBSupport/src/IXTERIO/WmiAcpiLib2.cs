@@ -17,7 +17,7 @@ namespace IXTERIO {
 		static readonly object mLock = new object();
 
 		/// <summary>
-		/// Each member names a method of the ACPI class; Service1 casts 0x0E for the temperature read.
+		/// Each member names a method of the ACPI class.
 		/// </summary>
 		public enum Methods {
 			Get_WMI = 0x01,
