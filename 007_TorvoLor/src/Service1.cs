@@ -450,17 +450,17 @@ namespace TorvoLor
                     else
                     {
                         // SystemX86 is SysWOW64 on 64-bit Windows and System32 on 32-bit Windows.
-                        string SourceDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.SystemX86), "msiapcfg.dll");
-                        WriteLog("TorvoLor", "Log", "CheckMSIAPCFG", "msiapcfg.dll path : " + SourceDirectory);
-                        if (File.Exists(SourceDirectory) == true)
+                        string MsiapcfgPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.SystemX86), "msiapcfg.dll");
+                        WriteLog("TorvoLor", "Log", "CheckMSIAPCFG", "msiapcfg.dll path : " + MsiapcfgPath);
+                        if (File.Exists(MsiapcfgPath) == true)
                         {
                             WriteLog("TorvoLor", "Log", "CheckMSIAPCFG", "msiapcfg.dll is existed!");
 
                             // The version is only logged; creation time, not version, decides the
                             // path below.
-                            string sMsiapcfgVersion = FileVersionInfo.GetVersionInfo(SourceDirectory).FileVersion;
+                            string sMsiapcfgVersion = FileVersionInfo.GetVersionInfo(MsiapcfgPath).FileVersion;
                             WriteLog("TorvoLor", "Log", "CheckMSIAPCFG", "msiapcfg.dll version : " + sMsiapcfgVersion);
-                            FileInfo file = new FileInfo(SourceDirectory);
+                            FileInfo file = new FileInfo(MsiapcfgPath);
                             // Files created on or after this fixed cutoff skip the content
                             // comparison; CreationTime is local time, compared against midnight of
                             // the cutoff day.
@@ -489,7 +489,7 @@ namespace TorvoLor
                                     // path arrives already expanded and is checked against the
                                     // full path; the literal %windir% spelling only matches when
                                     // stored as REG_SZ.
-                                    if (MofImagePath.ToString().IgnoreCaseEquals(SourceDirectory) || MofImagePath.ToString().IgnoreCaseEquals(@"%windir%\sysWOW64\msiapcfg.dll"))
+                                    if (MofImagePath.ToString().IgnoreCaseEquals(MsiapcfgPath) || MofImagePath.ToString().IgnoreCaseEquals(@"%windir%\sysWOW64\msiapcfg.dll"))
                                     {
                                         WriteLog("TorvoLor", "Log", "CheckMSIAPCFG", "Value MofImagePath key is existed!");
                                         return true;
@@ -510,7 +510,7 @@ namespace TorvoLor
                                 // Older files are accepted only if byte-for-byte identical to the
                                 // bundled copy; the length check short-circuits before the full
                                 // comparison.
-                                byte[] file1 = File.ReadAllBytes(SourceDirectory);
+                                byte[] file1 = File.ReadAllBytes(MsiapcfgPath);
                                 // Throws if no bundled copy sits beside the entry executable; the
                                 // catch below then returns false.
                                 byte[] file2 = File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "msiapcfg.dll"));
@@ -521,16 +521,16 @@ namespace TorvoLor
                                 }
                                 else
                                 {
-                                    WriteLog("TorvoLor", "Log", "CheckMSIAPCFG", $@"The file ""{SourceDirectory}"" is outdated or different from original.");
+                                    WriteLog("TorvoLor", "Log", "CheckMSIAPCFG", $@"The file ""{MsiapcfgPath}"" is outdated or different from original.");
 
                                     string File2Path = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "msiapcfg.dll");
                                     // The target is a folder, so xcopy keeps the file name and
                                     // does not ask whether the target is a file or a directory.
-                                    string File1Path = Environment.GetFolderPath(Environment.SpecialFolder.SystemX86);
+                                    string SystemX86Directory = Environment.GetFolderPath(Environment.SpecialFolder.SystemX86);
 
                                     if (File.Exists(File2Path))
                                     {
-                                        XcopyFile(File2Path, File1Path);
+                                        XcopyFile(File2Path, SystemX86Directory);
                                         WriteLog("TorvoLor", "Log", "CheckMSIAPCFG", "Copy msiapcfg.dll finished!");
                                         return true;
                                     }
@@ -539,7 +539,7 @@ namespace TorvoLor
                         }
                         else
                         {
-                            WriteLog("TorvoLor", "Log", "CheckMSIAPCFG", "Missing file " + SourceDirectory);
+                            WriteLog("TorvoLor", "Log", "CheckMSIAPCFG", "Missing file " + MsiapcfgPath);
                         }
                     }
                 }
