@@ -34,8 +34,8 @@ namespace SetupRST
     public class CompositionRoot : IDisposable
     {
         /// <summary>
-        /// The repository names neither the NGSA M10's device ids nor the pinning service; both are
-        /// the owner's to fill in, and until then neither warning step is shown.
+        /// Neither the NGSA M10's device ids nor the pinning service's name is set, so neither warning
+        /// step is shown.
         /// </summary>
         private static readonly string[] _ngsaM10DeviceIds = new string[0];
         private const string _pinningServiceName = null;

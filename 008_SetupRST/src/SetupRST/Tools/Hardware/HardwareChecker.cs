@@ -10,8 +10,8 @@ namespace SetupRST.Tools.Hardware
 {
     /// <summary>
     /// Present PnP devices from CIM Win32_PnPEntity; a device matches when one of its hardware or
-    /// compatible ids is in the list (case-insensitive). The repository names no id of the NGSA M10,
-    /// so the caller gives them.
+    /// compatible ids is in the list (case-insensitive). The NGSA M10's device ids are given by the
+    /// caller.
     /// </summary>
     public class HardwareChecker : IHardwareChecker
     {
